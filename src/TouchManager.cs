@@ -241,9 +241,9 @@ public class TouchManager : MonoBehaviour
                     if (Physics.Raycast(ray, out hit, 1000))
                     {
                         // 通过碰撞物名字找到人物
-                        GameObject actor = gameManager.findActorByName(hit.collider.name);
+                        GameObject hitActor = gameManager.findActorByName(hit.collider.name);
 
-                        if (actor != null)
+                        if (hitActor != null)
                         {
                             OperateType = OperateType_Scale;
                             scaleActor = hit.collider.gameObject;
@@ -263,9 +263,9 @@ public class TouchManager : MonoBehaviour
                         if (Physics.Raycast(ray, out hit1, 1000))
                         {
                             // 通过碰撞物名字找到人物
-                            GameObject actor = gameManager.findActorByName(hit1.collider.name);
+                            GameObject hitActor1 = gameManager.findActorByName(hit1.collider.name);
 
-                            if (actor != null)
+                            if (hitActor1 != null)
                             {
                                 OperateType = OperateType_Scale;
                                 scaleActor = hit1.collider.gameObject;

@@ -1,0 +1,66 @@
+// Stand-in for UnityEngine's Input and Touch (the engine cannot run here): the host sets the touches, keys
+// and axes of the next frame; they are visible during that frame only. mousePosition stays as set and,
+// as on a phone, follows the first touch.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public enum KeyCode { Escape = 27 }
+
+    public struct Touch
+    {
+        public Touch(TouchPhase phase, Vector2 position, Vector2 deltaPosition)
+        {
+            this.phase = phase;
+            this.position = position;
+            this.deltaPosition = deltaPosition;
+        }
+        public TouchPhase phase { get; }
+        public Vector2 position { get; }
+        public Vector2 deltaPosition { get; }
+    }
+
+    public static class Input
+    {
+        static Touch[] nextTouches = new Touch[0], touches = new Touch[0];
+        static HashSet<KeyCode> nextKeys = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
+        static Dictionary<string, float> nextAxes = new Dictionary<string, float>(), axes = new Dictionary<string, float>();
+
+        public static Vector3 mousePosition { get; set; }
+        public static int touchCount => touches.Length;
+        public static Touch GetTouch(int index) => touches[index];
+        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0;
+        public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
+
+        public static void SetTouches(params Touch[] t) => nextTouches = t ?? new Touch[0];
+        public static void SetKeyUp(KeyCode key) => nextKeys.Add(key);
+        public static void SetAxis(string axisName, float value) => nextAxes[axisName] = value;
+
+        internal static void BeginFrame()
+        {
+            touches = nextTouches;
+            nextTouches = new Touch[0];
+            (keys, nextKeys) = (nextKeys, keys);
+            (axes, nextAxes) = (nextAxes, axes);
+            if (touches.Length > 0) mousePosition = touches[0].position;
+        }
+
+        internal static void EndFrame()
+        {
+            touches = new Touch[0];
+            keys.Clear();
+            axes.Clear();
+        }
+
+        internal static void Reset()
+        {
+            EndFrame();
+            nextTouches = new Touch[0];
+            nextKeys.Clear();
+            nextAxes.Clear();
+            mousePosition = Vector3.zero;
+        }
+    }
+}
