@@ -26,7 +26,9 @@ namespace ObbeLio
         //所有初始化完成
         public void OnInitOK()
         {
-         
+            // The panels' handlers must be registered before any panel is created.
+            InitViewPanels();
+
             // Registers the five setup commands and the check types, so it must run before the
             // sends below or those names have nothing registered.
             GameCtrlManager.Instance.Init();  
