@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ObbeLio;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the program as the host example does, afresh for each test, and drives it the same way.</summary>
+public static class Run
+{
+    public static string Data;
+    public static StringWriter Log;
+
+    public static GameManagerEx Start()
+    {
+        Engine.Reset();
+        AppFacade.Instance.UnLoad();
+        AndroidJavaObject.Out = TextWriter.Null;
+        Log = new StringWriter();
+        Debug.Out = Log;
+        Data = Path.Combine(Path.GetTempPath(), "host-tests", Guid.NewGuid().ToString("N"));
+        Program.InstallDownloads();
+        GameManagerEx gm = HostScene.Build(Data);
+        Engine.Tick();
+        return gm;
+    }
+
+    /// <summary>An Android message, then one frame, as the host's "&lt;method&gt; [argument]" command.</summary>
+    public static void Send(string method, string argument = "")
+    {
+        Assert.True(Engine.SendMessage("RecieveDeviceMsgManager", method, argument), method);
+        Engine.Tick();
+    }
+
+    public static List<string> Calls => AndroidJavaObject.Calls;
+}
