@@ -91,6 +91,7 @@ public static class Program
             foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
             {
                 string to = Path.Combine(GameManagerEx.FolderRootPath, Path.GetRelativePath(from, file));
+                if (File.Exists(to) && File.ReadAllBytes(to).AsSpan().SequenceEqual(File.ReadAllBytes(file))) continue;
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(file, to, true);
             }
