@@ -1,6 +1,6 @@
 // Stand-in for Unity's serialized assets (the engine cannot run here): reads the plain text asset format
 // of bundles and Resources files (prefab, controller, clip, material, mesh, texture; described in
-// notes/asset-format.md). Assets are built on first lookup; a prefab becomes asset GameObjects outside
+// the README). Assets are built on first lookup; a prefab becomes asset GameObjects outside
 // the scene, with components found by simple type name and their members set by reflection.
 using System;
 using System.Collections;
