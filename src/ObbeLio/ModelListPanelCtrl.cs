@@ -133,6 +133,7 @@ namespace ObbeLio
                 itemObj.GetComponent<Toggle>().isOn = true;
             }
             alubmCamera.AddClick(itemObj, OnItemClick);
+            action(itemObj);
         }
 
         //点击上传按钮
