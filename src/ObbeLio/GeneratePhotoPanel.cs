@@ -66,6 +66,7 @@ namespace ObbeLio
             ImageCanVas = transform.FindChild("imageBG2").gameObject.GetComponent<RawImage>();
             BtnGenerate = transform.FindChild("btnGenerate").gameObject;
             BtnReturn = transform.FindChild("btnReturn").gameObject;
+            BtnClose = transform.FindChild("btnClose").gameObject;
             btnGenDerF = transform.FindChild("btnGenderF").gameObject.GetComponent<Toggle>();
             btnGenDerM = transform.FindChild("btnGenderM").gameObject.GetComponent<Toggle>();
 
