@@ -2520,6 +2520,8 @@ public class GameManagerEx : MonoBehaviour
         controlType = ControlType_.ControlTypeNomalMode;
         cameraType = CameraType_.CameraTypeFix;
         curPageType = PageType_.PageTypeMakeVideo;
+        deleteAllActor();
+        deleteCurSpecial();
         curAllActors.Clear();
         foreach (GameObject actor in actorPool) {
             Destroy(actor);
