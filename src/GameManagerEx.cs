@@ -2663,8 +2663,8 @@ public class GameManagerEx : MonoBehaviour
             time += 0.2f;
             if (time > 10) {
                 sendDeviceMsgManager.sendToastHint("换装失败");
+                break;
             }
-            break;
         }
         sendDeviceMsgManager.dismissLoadingDialog();
     }

@@ -136,7 +136,7 @@ namespace ObbeLio {
 						AppFacade.Instance.SendEventCommand (new UEvent ("EventStartUpCharacter", new string[] { "TSK-WEU-IRVSZLYJ-OCQ", AssetJson }, null));
 					}
 				} else {
-					string female_path = "default_male/default_male";
+					string female_path = "default_female/default_female";
 					string LoadPath = m_BaseDownloadingURL + female_path + ".txt";
 					if (Util.FileIsExistence (LoadPath)) {
 						String AssetJson = Util.GetFileText (LoadPath);

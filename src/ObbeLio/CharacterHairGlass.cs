@@ -36,6 +36,8 @@ namespace ObbeLio
 
         public override void Execute(IMessage message)
         {
+            AppFacade.Instance.RegisterEventCommand ("EventCharactStart", handlerInstant);
+            AppFacade.Instance.RegisterEventCommand ("EventCharactFinish", handlerMesh);
         }
 
         /// <summary>
