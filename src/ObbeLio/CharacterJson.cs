@@ -46,6 +46,7 @@ namespace ObbeLio
                 if (!Util.BolListValue<CharacterAppearance>(cl.characterlist))
                 {
                     action(cl);
+                    return cl;
                 }
                 int count = cl.characterlist.Count;
                 // The shared name list and dictionary are rebuilt from this file alone. Entries
@@ -187,6 +188,7 @@ namespace ObbeLio
                 if(!Util.BolListValue<CharacterAppearance>(cl.characterlist))
                 {
                     action(cl, string.Empty);
+                    return;
                 }
 
                 int count = cl.characterlist.Count;
