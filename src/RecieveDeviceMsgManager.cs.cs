@@ -437,9 +437,10 @@ public class RecieveDeviceMsgManager : MonoBehaviour
 		string ResourceFile = dirName.Substring (index, dirNameLength - index);
 		string txtPath = dirName + "/" + ResourceFile + ".txt";
 		// 判断路径下文件是否存在
-		if (!File.Exists (txtPath)) {
+		if (dirName != string.Empty && !File.Exists (txtPath)) {
 			// A default description is written only when the file is absent, so an existing edited
-			// file is never overwritten.
+			// file is never overwritten. An empty path has no pack to describe: it builds a default
+			// avatar from the FacePack folder.
 			CharacterJson.Instance.DefaultJson(ResourceFile, gender, str => File.WriteAllText(txtPath, str));
 		}
 		GameManagerEx.instance.sendDeviceMsgManager.sendDeviceLog("ShowAvatar:");
