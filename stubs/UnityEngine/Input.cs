@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Input and Touch (the engine cannot run here): the host sets the touches, keys
 // and axes of the next frame; they are visible during that frame only. mousePosition stays as set and,
-// as on a phone, follows the first touch.
+// as on a phone, follows the first touch; so does "Mouse X" (its move times the axis' sensitivity 0.1)
+// unless the host sets it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -45,6 +46,7 @@ namespace UnityEngine
             (keys, nextKeys) = (nextKeys, keys);
             (axes, nextAxes) = (nextAxes, axes);
             if (touches.Length > 0) mousePosition = touches[0].position;
+            if (touches.Length > 0 && !axes.ContainsKey("Mouse X")) axes["Mouse X"] = touches[0].deltaPosition.x * 0.1f;
         }
 
         internal static void EndFrame()
