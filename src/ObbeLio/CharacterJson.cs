@@ -284,7 +284,12 @@ namespace ObbeLio
                     if (type == ("hair"))
                     {
                         cs.hairBaseConfig.baseMatName = bmatName.ToString();
-                        cs.hairBaseConfig.baseMatConfig = batConfig.ToString();
+                        // A named material that brings no hang path keeps the one the
+                        // description gives the part (GetSingleMatJson always sends "").
+                        if (batConfig != string.Empty || bmatName == string.Empty)
+                        {
+                            cs.hairBaseConfig.baseMatConfig = batConfig.ToString();
+                        }
                         cs.hairBaseConfig.baseMatAnim = bmatAnim.ToString();
 
                         ca.hairdetail = cs.hairBaseConfig;
@@ -293,7 +298,12 @@ namespace ObbeLio
                     if (type == ("glass"))
                     {
                         cs.glassBaseConfig.baseMatName = bmatName.ToString();
-                        cs.glassBaseConfig.baseMatConfig = batConfig.ToString();
+                        // A named material that brings no hang path keeps the one the
+                        // description gives the part (GetSingleMatJson always sends "").
+                        if (batConfig != string.Empty || bmatName == string.Empty)
+                        {
+                            cs.glassBaseConfig.baseMatConfig = batConfig.ToString();
+                        }
                         cs.glassBaseConfig.baseMatAnim = bmatAnim.ToString();
 
                         ca.glassdetail = cs.glassBaseConfig;
@@ -361,7 +371,7 @@ namespace ObbeLio
 
                         bc = new BaseClothMatItem();
                         bc.baseMatName = string.Empty; //当前穿戴的眼镜，无
-                        bc.baseMatConfig = string.Empty;
+                        bc.baseMatConfig = "Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Spine1/Bip001 Spine2/Bip001 Neck/Bip001 Head";
                         c.glassdetail = bc;
                         break;
                     }
@@ -387,7 +397,7 @@ namespace ObbeLio
 
                         bc = new BaseClothMatItem();
                         bc.baseMatName = string.Empty; //当前穿戴的眼镜，无
-                        bc.baseMatConfig = string.Empty;
+                        bc.baseMatConfig = "Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Spine1/Bip001 Spine2/Bip001 Neck/Bip001 Head";
                         c.glassdetail = bc;
                         break;
                     }
