@@ -231,7 +231,7 @@ public class SendDeviceMsgManager : MonoBehaviour
     {
 		sendDeviceLog("sendToastHint:hitWords_" + hitWords);
 
-        if (isPageOfMakeVideo || isPageOfEditVideo)
+        if (isPageOfMakeVideo || isPageOfEditVideo || isPageOfChangeEquip)
         {
             if (jo != null)
             {
