@@ -224,7 +224,7 @@ public class AvatarTests : IDisposable
     }
 
     [Fact]
-    public void J25_SingleMaterialsChangeOnePartAndHairAndGlassesHangUnderTheHead()
+    public void J25_SingleMaterialsChangeOnePartAndTheHairHangsUnderTheHead()
     {
         Start();
         Run.Send("ShowAvatar", female + "&f");
@@ -236,13 +236,14 @@ public class AvatarTests : IDisposable
         AvatarEvent(female, "glass", "f1_glass_01");
         Engine.Tick(20);
         BaseClothMatItem glass = DataStruct.CharacterStructDic[female].glassBaseConfig;
-        Assert.Equal(("f1_glass_01", HeadPath), (glass.baseMatName, glass.baseMatConfig));
+        // The default description gives glasses no hang path: they stay where they were made.
+        Assert.Equal(("f1_glass_01", ""), (glass.baseMatName, glass.baseMatConfig));
         AvatarEvent(female, "suit", "m1_suit_01");
         Engine.Tick(20);
 
         Transform head = avatar.transform.Find(HeadPath);
         Assert.NotNull(head.Find("f1_hair_01"));
-        Assert.NotNull(head.Find("f1_glass_01"));
+        Assert.NotNull(GameObject.Find("f1_glass_01"));
         Assert.True(avatar.transform.Find("m1_suit_01_shirt").gameObject.activeSelf);
         Assert.False(avatar.transform.Find("f1_suit_01_top").gameObject.activeSelf);
         Assert.Equal("m1_suit_01", DataStruct.CharacterStructDic[female].suitBaseConfig.baseMatName);
@@ -310,8 +311,7 @@ public class AvatarTests : IDisposable
             "{\"characterlist\":[{\"character\":{\"baseModelName\":\"" + model + "\",\"skinMideoPath\":\"AssetData/FacePack/" + name +
             "\",\"characterAnimName\":\"" + anim + "\"},\"suitdetail\":{\"baseMatName\":\"" + suit + "\",\"baseMatConfig\":\"" + mask +
             "\",\"baseMatAnim\":\"\"},\"hairdetail\":{\"baseMatName\":\"\",\"baseMatConfig\":\"" + HeadPath +
-            "\",\"baseMatAnim\":\"\"},\"glassdetail\":{\"baseMatName\":\"\",\"baseMatConfig\":\"" + HeadPath +
-            "\",\"baseMatAnim\":\"\"},\"skindetail\":{\"brightValue\":0,\"mopiValue\":0}}]}";
+            "\",\"baseMatAnim\":\"\"},\"glassdetail\":{\"baseMatName\":\"\",\"baseMatConfig\":\"\",\"baseMatAnim\":\"\"},\"skindetail\":{\"brightValue\":0,\"mopiValue\":0}}]}";
         Assert.Equal(Expected("female", "avatar_test_f", "f1_anim_stand01", "f1_suit_01", "111"), File.ReadAllText(female + "/avatar_test_f.txt"));
         Assert.Equal(Expected("male", "avatar_test_m", "m1_anim_stand01", "m1_suit_01", ""), File.ReadAllText(male + "/avatar_test_m.txt"));
         Assert.DoesNotContain("exception", Run.Log.ToString());

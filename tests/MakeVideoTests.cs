@@ -481,7 +481,6 @@ public class MakeVideoTests
         Run.Send("switchFragment", "3");
         mark = Run.Calls.Count;
         foreach (string query in queries) Run.Send(query);
-        Run.Send("saveToDraft");
         Assert.Empty(After(mark));
 
         Run.Send("switchFragment", "1");

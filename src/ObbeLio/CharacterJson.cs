@@ -371,7 +371,7 @@ namespace ObbeLio
 
                         bc = new BaseClothMatItem();
                         bc.baseMatName = string.Empty; //当前穿戴的眼镜，无
-                        bc.baseMatConfig = "Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Spine1/Bip001 Spine2/Bip001 Neck/Bip001 Head";
+                        bc.baseMatConfig = string.Empty;
                         c.glassdetail = bc;
                         break;
                     }
@@ -397,7 +397,7 @@ namespace ObbeLio
 
                         bc = new BaseClothMatItem();
                         bc.baseMatName = string.Empty; //当前穿戴的眼镜，无
-                        bc.baseMatConfig = "Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Spine1/Bip001 Spine2/Bip001 Neck/Bip001 Head";
+                        bc.baseMatConfig = string.Empty;
                         c.glassdetail = bc;
                         break;
                     }
