@@ -18,7 +18,6 @@ namespace UnityEngine
     public class AnimationClipPair
     {
         public AnimationClip originalClip;
-        public AnimationClip overrideClip;
     }
 
     public class RuntimeAnimatorController : Object
@@ -62,7 +61,6 @@ namespace UnityEngine
         // Wrapping another override controller flattens it: its base and its overrides are taken over.
         public RuntimeAnimatorController runtimeAnimatorController
         {
-            get => baseController;
             set
             {
                 AnimatorOverrideController inner = value as AnimatorOverrideController;
@@ -76,13 +74,11 @@ namespace UnityEngine
         internal override AnimationClip Effective(AnimationClip clip) =>
             clip != null && overrides.TryGetValue(clip, out AnimationClip replacement) ? replacement : clip;
 
-        public AnimationClipPair[] clips => BaseClips().ConvertAll(c =>
-            new AnimationClipPair { originalClip = c, overrideClip = overrides.TryGetValue(c, out AnimationClip o) ? o : null }).ToArray();
+        public AnimationClipPair[] clips => BaseClips().ConvertAll(c => new AnimationClipPair { originalClip = c }).ToArray();
 
         // By the original clip's name; a name that is not a clip of the base controller is ignored.
         public AnimationClip this[string name]
         {
-            get => Effective(BaseClips().Find(c => c.name == name));
             set
             {
                 AnimationClip original = BaseClips().Find(c => c.name == name);

@@ -8,9 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal IEnumerator routine;
         internal MonoBehaviour owner;
@@ -21,13 +19,13 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     public static class Engine
     {
@@ -144,7 +142,6 @@ namespace UnityEngine
             Input.Reset();
             AndroidJavaObject.Calls.Clear();
             Resources.ClearCache();
-            SceneManagement.SceneManager.lastLoadedScene = null;
         }
 
         // ---- lifecycle ----

@@ -52,7 +52,6 @@ namespace UnityEngine
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? new AssetBundle(AssetFile.Read(path)) : null;
 
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public Object LoadAsset(string name, Type type) => unloaded ? null : file.Get(name, type);
 
         // Assets already loaded stay usable (instances share them).

@@ -125,17 +125,17 @@ namespace UnityEngine
         }
     }
 
+    // Only the size is kept: nothing reads a rectangle's position here.
     public struct Rect
     {
-        public float x, y, width, height;
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public float width, height;
+        public Rect(float x, float y, float width, float height) { this.width = width; this.height = height; }
     }
 
+    // No channels are kept: nothing reads a colour here.
     public struct Color
     {
-        public float r, g, b, a;
-        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static Color green => new Color(0, 1, 0, 1);
+        public static Color green => new Color();
     }
 
     public struct Ray

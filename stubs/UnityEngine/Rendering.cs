@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Shader, Material, Renderer, MeshRenderer, SkinnedMeshRenderer, Mesh and
+// Stand-in for UnityEngine's Shader, Material, Renderer, SkinnedMeshRenderer, Mesh and
 // Skybox (the engine cannot run here): nothing is drawn; materials keep named float and texture
 // properties, meshes keep vertex and normal arrays (copied in and out, as in Unity).
 using System.Collections.Generic;
@@ -73,8 +73,6 @@ namespace UnityEngine
             instanced = false;
         }
     }
-
-    public class MeshRenderer : Renderer { }
 
     public class SkinnedMeshRenderer : Renderer
     {

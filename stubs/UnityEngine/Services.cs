@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's static services (the engine cannot run here): Time (advanced by Engine.Tick),
 // Application and Screen (set by the host), Debug (prints to a TextWriter), Gizmos (no-op),
-// HideInInspector, and SceneManager.LoadScene (records the name).
+// HideInInspector, and SceneManager.LoadScene (does nothing).
 using System;
 using System.IO;
 
@@ -59,8 +59,7 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        // The last scene asked for; no scene is loaded here.
-        public static string lastLoadedScene { get; internal set; }
-        public static void LoadScene(string sceneName) => lastLoadedScene = sceneName;
+        // No scene is loaded here.
+        public static void LoadScene(string sceneName) { }
     }
 }

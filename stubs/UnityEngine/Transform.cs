@@ -12,8 +12,8 @@ namespace UnityEngine
         internal Transform parentT;
         internal List<Transform> children = new List<Transform>();
 
-        public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value; }
+        public Vector3 localPosition { set => lp = value; }
+        public Quaternion localRotation { set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
 
         public Vector3 position
