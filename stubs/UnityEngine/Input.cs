@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine's Input and Touch (the engine cannot run here): the host sets the touches, keys
-// and axes of the next frame; they are visible during that frame only. mousePosition stays as set and,
-// as on a phone, follows the first touch; so does "Mouse X" (its move times the axis' sensitivity 0.1)
-// unless the host sets it.
+// Stand-in for UnityEngine's Input and Touch (the engine cannot run here): the host sets the touches and
+// keys of the next frame; they are visible during that frame only. mousePosition stays as set and,
+// as on a phone, follows the first touch; so does "Mouse X" (its move times the axis' sensitivity 0.1).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,7 +26,7 @@ namespace UnityEngine
     {
         static Touch[] nextTouches = new Touch[0], touches = new Touch[0];
         static HashSet<KeyCode> nextKeys = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
-        static Dictionary<string, float> nextAxes = new Dictionary<string, float>(), axes = new Dictionary<string, float>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
         public static int touchCount => touches.Length;
@@ -37,16 +36,14 @@ namespace UnityEngine
 
         public static void SetTouches(params Touch[] t) => nextTouches = t ?? new Touch[0];
         public static void SetKeyUp(KeyCode key) => nextKeys.Add(key);
-        public static void SetAxis(string axisName, float value) => nextAxes[axisName] = value;
 
         internal static void BeginFrame()
         {
             touches = nextTouches;
             nextTouches = new Touch[0];
             (keys, nextKeys) = (nextKeys, keys);
-            (axes, nextAxes) = (nextAxes, axes);
             if (touches.Length > 0) mousePosition = touches[0].position;
-            if (touches.Length > 0 && !axes.ContainsKey("Mouse X")) axes["Mouse X"] = touches[0].deltaPosition.x * 0.1f;
+            if (touches.Length > 0) axes["Mouse X"] = touches[0].deltaPosition.x * 0.1f;
         }
 
         internal static void EndFrame()
@@ -61,7 +58,6 @@ namespace UnityEngine
             EndFrame();
             nextTouches = new Touch[0];
             nextKeys.Clear();
-            nextAxes.Clear();
             mousePosition = Vector3.zero;
         }
     }

@@ -60,14 +60,9 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static string root;
         static readonly Dictionary<string, AssetFile> files = new Dictionary<string, AssetFile>();
 
-        public static string Root
-        {
-            get => root ?? Application.dataPath + "/Resources";
-            set => root = value;
-        }
+        public static string Root => Application.dataPath + "/Resources";
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
