@@ -16,8 +16,6 @@ namespace ObbeLio
         private Dictionary<string, List<Action<UEvent>>> eventDic = new Dictionary<string, List<Action<UEvent>>>();
         private Dictionary<string, object> managerDic = new Dictionary<string, object>();
 
-        public AppFacade() { }
-
         public static AppFacade Instance
         {
             get

@@ -1,28 +1,20 @@
 // Stand-in for UnityEngine's Object, Component, Behaviour and MonoBehaviour (the engine cannot run here):
 // destroyed objects compare equal to null, Destroy of a GameObject waits for the end of the frame,
 // Instantiate deep-clones a hierarchy into the scene.
-using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
     public class Object
     {
-        string objectName;
         internal bool IsDestroyed;
 
-        public Object() { }
-
-        public virtual string name { get => objectName; set => objectName = value; }
+        public virtual string name { get; set; }
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.IsDestroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);
-        public override bool Equals(object o) => ReferenceEquals(this, o);
-        public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
         public override string ToString() => IsDestroyed ? "null" : name + " (" + GetType().FullName + ")";
 
         public static void Destroy(Object obj)
@@ -83,8 +75,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-
-        public MonoBehaviour() { }
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
     }
