@@ -10,9 +10,6 @@ namespace UnityEngine
     {
         internal float clipLength = 1f, rootSpeed;
         internal bool looping;
-
-        public float length => clipLength;
-        public bool isLooping => looping;
     }
 
     public class AnimationClipPair
@@ -186,8 +183,8 @@ namespace UnityEngine
                 RuntimeAnimatorController.State state = Current(i);
                 if (state == null) continue;
                 AnimationClip clip = controller.Effective(state.clip);
-                bool moving = clip != null && (clip.isLooping || times[i] < 1f);
-                times[i] += deltaTime * speed / Math.Max(clip != null ? clip.length : 1f, 0.0001f);
+                bool moving = clip != null && (clip.looping || times[i] < 1f);
+                times[i] += deltaTime * speed / Math.Max(clip != null ? clip.clipLength : 1f, 0.0001f);
                 if (i == 0 && applyRootMotion && moving && clip.rootSpeed > 0f && speed > 0f)
                     transform.position = transform.position + transform.forward * (clip.rootSpeed * deltaTime * speed);
                 if (state.next != null && times[i] >= 1f)

@@ -288,9 +288,9 @@ namespace UnityEngine
                 case "pos": go.transform.localPosition = (Vector3)Convert(value, typeof(Vector3), no, null); break;
                 case "rot":
                     Vector3 e = (Vector3)Convert(value, typeof(Vector3), no, null);
-                    go.transform.localRotation = Quaternion.Euler(e.x, e.y, e.z);
+                    go.transform.lr = Quaternion.Euler(e.x, e.y, e.z);
                     break;
-                case "q": go.transform.localRotation = (Quaternion)Convert(value, typeof(Quaternion), no, null); break;
+                case "q": go.transform.lr = (Quaternion)Convert(value, typeof(Quaternion), no, null); break;
                 case "scale": go.transform.localScale = (Vector3)Convert(value, typeof(Vector3), no, null); break;
                 case "tag": go.tag = value; break;
                 case "active": if (!(bool)Convert(value, typeof(bool), no, null)) inactive.Add(go); break;

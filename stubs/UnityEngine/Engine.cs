@@ -38,7 +38,7 @@ namespace UnityEngine
         static readonly List<(GameObject go, string method, string arg)> messages = new List<(GameObject, string, string)>();
         static readonly Dictionary<(Type, string, Type), MethodInfo> methods = new Dictionary<(Type, string, Type), MethodInfo>();
         static bool booted;
-        static int yieldSerial;
+        static int frameCount, yieldSerial;
 
         public static void Boot()
         {
@@ -54,7 +54,7 @@ namespace UnityEngine
 
         static void Frame()
         {
-            Time.frameCount++;
+            frameCount++;
             Time.deltaTime = Time.timeScale / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
             Time.time += Time.deltaTime;
             Input.BeginFrame();
@@ -75,7 +75,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.started && !mb.IsDestroyed && mb.enabled && mb.go.activeInHierarchy) Call(mb, "Update", null, null);
 
-            int frame = Time.frameCount;
+            int frame = frameCount;
             foreach (Coroutine c in routines.ToArray())
             {
                 if (c.done || c.frame >= frame || c.wait is WaitForEndOfFrame || c.wait is Coroutine) continue;
@@ -138,6 +138,7 @@ namespace UnityEngine
             routines.Clear();
             messages.Clear();
             booted = false;
+            frameCount = 0;
             Time.Reset();
             Input.Reset();
             AndroidJavaObject.Calls.Clear();
@@ -320,7 +321,7 @@ namespace UnityEngine
                     return;
                 }
                 c.wait = y;
-                c.frame = Time.frameCount;
+                c.frame = frameCount;
                 c.serial = ++yieldSerial;
                 if (y is WaitForSeconds w) c.resumeAt = Time.time + w.seconds;
                 return;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Input and Touch (the engine cannot run here): the host sets the touches and
-// keys of the next frame; they are visible during that frame only. mousePosition stays as set and,
-// as on a phone, follows the first touch; so does "Mouse X" (its move times the axis' sensitivity 0.1).
+// keys of the next frame; they are visible during that frame only. As on a phone, mousePosition
+// follows the first touch and keeps its last place, and "Mouse X" is that touch's move times 0.1.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,7 +28,7 @@ namespace UnityEngine
         static HashSet<KeyCode> nextKeys = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
-        public static Vector3 mousePosition { get; set; }
+        public static Vector3 mousePosition { get; private set; }
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0;

@@ -51,8 +51,7 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? new AssetBundle(AssetFile.Read(path)) : null;
 
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public Object LoadAsset(string name, Type type) => unloaded ? null : file.Get(name, type);
+        public Object LoadAsset(string name) => unloaded ? null : file.Get(name, typeof(Object));
 
         // Assets already loaded stay usable (instances share them).
         public void Unload(bool unloadAllLoadedObjects) => unloaded = true;
@@ -62,15 +61,13 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, AssetFile> files = new Dictionary<string, AssetFile>();
 
-        public static string Root => Application.dataPath + "/Resources";
-
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
-        // Reads <Root>/<path>.txt once; gives the asset named like the last path segment, else the
+        // Reads <Application.dataPath>/Resources/<path>.txt once; gives the asset named like the last path segment, else the
         // file's first asset of the type; null for a missing file.
         public static Object Load(string path, Type systemTypeInstance)
         {
-            string name = Root + "/" + path + ".txt";
+            string name = Application.dataPath + "/Resources/" + path + ".txt";
             if (!files.TryGetValue(name, out AssetFile assets))
             {
                 if (!File.Exists(name)) return null;

@@ -11,13 +11,11 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
-        public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
             time = deltaTime = 0;
             timeScale = 1;
-            frameCount = 0;
         }
     }
 

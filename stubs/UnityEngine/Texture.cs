@@ -8,7 +8,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { ARGB32, RGB24, RGBA32 }
+    public enum TextureFormat { ARGB32, RGB24 }
 
     public enum RenderTextureFormat { ARGB32 }
 
@@ -22,14 +22,14 @@ namespace UnityEngine
     {
         internal byte[] pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
-
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain)
+        public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
             pixels = new byte[Math.Max(width, 0) * Math.Max(height, 0) * 4];
         }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         // Decodes PNG or JPEG and takes the image's size; false leaves the texture unchanged.
         public bool LoadImage(byte[] data)

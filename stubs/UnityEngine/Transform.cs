@@ -13,7 +13,6 @@ namespace UnityEngine
         internal List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { set => lp = value; }
-        public Quaternion localRotation { set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
 
         public Vector3 position
