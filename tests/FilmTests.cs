@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using ObbeLio;
 using UnityEngine;
 using Xunit;
 
@@ -59,19 +58,6 @@ public class FilmTests
     static List<string> Since(int mark) => Run.Calls.Skip(mark).ToList();
 
     static void NoException() => Assert.DoesNotContain("exception", Run.Log.ToString());
-
-    /// <summary>The program started again on the same persistentDataPath (the host's --data).</summary>
-    static GameManagerEx StartAgain(string data)
-    {
-        Engine.Reset();
-        AppFacade.Instance.UnLoad();
-        Run.Log = new StringWriter();
-        Debug.Out = Run.Log;
-        Run.Data = data;
-        GameManagerEx gm = HostScene.Build(data);
-        Engine.Tick();
-        return gm;
-    }
 
     /// <summary>Every actor stands and plays as the clip's frame k recorded it.</summary>
     static void AssertFrame(GameManagerEx gm, ClipInfo clip, int k)
@@ -287,7 +273,7 @@ public class FilmTests
         List<string> clips = gm.clipInfoList.Select(JsonUtility.ToJson).ToList();
         ClipInfo last = gm.clipInfoList[1];
 
-        gm = StartAgain(Run.Data);
+        gm = Run.Start(Run.Data);
         int mark = Mark();
         Run.Send("resumeFromDraft", folder);
         Engine.Tick(10);
@@ -315,7 +301,7 @@ public class FilmTests
         string folder = gm.getFilmFolder();
         File.Delete(folder + "/clip2.txt");
 
-        gm = StartAgain(Run.Data);
+        gm = Run.Start(Run.Data);
         int mark = Mark();
         Run.Send("resumeFromDraft", folder);
         Engine.Tick(10);

@@ -13,15 +13,20 @@ public static class Run
     public static string Data;
     public static StringWriter Log;
 
-    public static GameManagerEx Start()
+    /// <summary>With data: the program started again on that persistentDataPath (the host's --data).</summary>
+    public static GameManagerEx Start(string data = null)
     {
         Engine.Reset();
         AppFacade.Instance.UnLoad();
-        AndroidJavaObject.Out = TextWriter.Null;
         Log = new StringWriter();
         Debug.Out = Log;
-        Data = Path.Combine(Path.GetTempPath(), "host-tests", Guid.NewGuid().ToString("N"));
-        Program.InstallDownloads();
+        if (data == null)
+        {
+            AndroidJavaObject.Out = TextWriter.Null;
+            data = Path.Combine(Path.GetTempPath(), "host-tests", Guid.NewGuid().ToString("N"));
+            Program.InstallDownloads();
+        }
+        Data = data;
         GameManagerEx gm = HostScene.Build(Data);
         Engine.Tick();
         return gm;
