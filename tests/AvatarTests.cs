@@ -5,7 +5,7 @@ using ObbeLio;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The change-equip (avatar) jobs J18-J25 and the rules they rest on.</summary>
+/// <summary>The change-equip (avatar) page and the rules it rests on.</summary>
 public class AvatarTests : IDisposable
 {
     const string HeadPath = "Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Spine1/Bip001 Spine2/Bip001 Neck/Bip001 Head";
@@ -59,7 +59,7 @@ public class AvatarTests : IDisposable
         AppFacade.Instance.SendEventCommand(new UEvent("EventStartUpSingleMaterials", args));
 
     [Fact]
-    public void J18_ShowAvatarBuildsTheAvatarFromItsFacePackAtTheBornPosition()
+    public void ShowAvatarBuildsTheAvatarFromItsFacePackAtTheBornPosition()
     {
         Start();
         GameObject.Find("ChangeEquipScene/ChangeEquipBornPos").transform.position = new Vector3(0.5f, 0, 1);
@@ -88,7 +88,7 @@ public class AvatarTests : IDisposable
     }
 
     [Fact]
-    public void J19_ChangeItemRebuildsTheAvatarInThatSuitWhileTheLoadingDialogShows()
+    public void ChangeItemRebuildsTheAvatarInThatSuitWhileTheLoadingDialogShows()
     {
         Start();
         Run.Send("ShowAvatar", male + "&m");
@@ -115,7 +115,7 @@ public class AvatarTests : IDisposable
     }
 
     [Fact]
-    public void J20_FaceBeautyValuesSetTheSkinAndTheAnimationPausesAndResumes()
+    public void FaceBeautyValuesSetTheSkinAndTheAnimationPausesAndResumes()
     {
         Start();
         Run.Send("ShowAvatar", female + "&f");
@@ -136,7 +136,7 @@ public class AvatarTests : IDisposable
     }
 
     [Fact]
-    public void J21_SaveFaceModelIconRewritesTheDescriptionAndWritesASquareIcon()
+    public void SaveFaceModelIconRewritesTheDescriptionAndWritesASquareIcon()
     {
         Start();
         Run.Send("ShowAvatar", female + "&f");
@@ -160,7 +160,7 @@ public class AvatarTests : IDisposable
     }
 
     [Fact]
-    public void J22_RemoveCharacterDestroysTheAvatarAndClearsItsCaches()
+    public void RemoveCharacterDestroysTheAvatarAndClearsItsCaches()
     {
         Start();
         Run.Send("ShowAvatar", male + "&m");
@@ -184,7 +184,7 @@ public class AvatarTests : IDisposable
     }
 
     [Fact]
-    public void J23_ADragTurnsTheAvatarAndAMaterialChangeTurnsItBack()
+    public void ADragTurnsTheAvatarAndAMaterialChangeTurnsItBack()
     {
         Start();
         Run.Send("ShowAvatar", female + "&f");
@@ -206,7 +206,7 @@ public class AvatarTests : IDisposable
     }
 
     [Fact]
-    public void J24_ChooseActorOfAFacePackAddsTheAvatarToTheFilm()
+    public void ChooseActorOfAFacePackAddsTheAvatarToTheFilm()
     {
         Start(false);
 
@@ -224,7 +224,7 @@ public class AvatarTests : IDisposable
     }
 
     [Fact]
-    public void J25_SingleMaterialsChangeOnePartAndTheHairHangsUnderTheHead()
+    public void SingleMaterialsChangeOnePartAndTheHairHangsUnderTheHead()
     {
         Start();
         Run.Send("ShowAvatar", female + "&f");

@@ -6,7 +6,7 @@ using Xunit;
 
 public class FilmTests
 {
-    /// <summary>Two clips in the 3D room (J10): the girl dragged aside and waving, then the boy walking a drawn path by a fire.</summary>
+    /// <summary>Two clips in the 3D room: the girl dragged aside and waving, then the boy walking a drawn path by a fire.</summary>
     static void Record()
     {
         Run.Send("chooseScene", "scene3d/room&1");

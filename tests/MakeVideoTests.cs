@@ -5,7 +5,7 @@ using UnityEngine;
 using Vectrosity;
 using Xunit;
 
-/// <summary>The make-video page (J3 to J11) driven as the host example drives it.</summary>
+/// <summary>The make-video page driven as the host example drives it.</summary>
 public class MakeVideoTests
 {
     // Downloads these tests make, under the code's fixed root; messages name them relative to it.
