@@ -135,13 +135,15 @@ namespace UnityEngine
 
         public int layerCount => states.Length;
 
-        RuntimeAnimatorController.State Current(int layer) =>
-            controller != null && layer >= 0 && layer < states.Length ? controller.Layers[layer].Find(states[layer]) : null;
+        RuntimeAnimatorController.Layer LayerAt(int layer) =>
+            controller != null && layer >= 0 && layer < states.Length ? controller.Layers[layer] : null;
+
+        RuntimeAnimatorController.State Current(int layer) => LayerAt(layer)?.Find(states[layer]);
 
         // Applied at once; a state the layer does not have is ignored.
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            if (controller == null || layer < 0 || layer >= states.Length || controller.Layers[layer].Find(stateName) == null) return;
+            if (LayerAt(layer)?.Find(stateName) == null) return;
             states[layer] = stateName;
             times[layer] = normalizedTime;
         }
@@ -157,11 +159,9 @@ namespace UnityEngine
         }
 
         public bool HasState(int layerIndex, int stateID) =>
-            controller != null && layerIndex >= 0 && layerIndex < states.Length
-            && controller.Layers[layerIndex].states.Exists(s => StringToHash(s.name) == stateID);
+            LayerAt(layerIndex)?.states.Exists(s => StringToHash(s.name) == stateID) == true;
 
-        public string GetLayerName(int layerIndex) =>
-            controller != null && layerIndex >= 0 && layerIndex < states.Length ? controller.Layers[layerIndex].name : null;
+        public string GetLayerName(int layerIndex) => LayerAt(layerIndex)?.name;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Current(layerIndex) == null ? new AnimatorStateInfo()
             : new AnimatorStateInfo { state = states[layerIndex], layer = GetLayerName(layerIndex), time = times[layerIndex] };
