@@ -368,7 +368,7 @@ namespace UnityEngine
                 }
                 if (type.IsValueType)
                 {
-                    // Vector2/3, Quaternion, Color...: the float fields in declaration order.
+                    // Vector2/3, Quaternion...: the float fields in declaration order.
                     object boxed = Activator.CreateInstance(type);
                     List<FieldInfo> fields = new List<FieldInfo>(type.GetFields(BindingFlags.Public | BindingFlags.Instance)).FindAll(f => f.FieldType == typeof(float));
                     string[] parts = value.Split(',');
