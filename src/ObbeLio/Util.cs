@@ -37,7 +37,7 @@ namespace ObbeLio
             {
                 return false;
             }
-            int index = queue.FindIndex(o => EqualityComparer<object>.Default.Equals(o, item));
+            int index = queue.IndexOf(item);
             if (index < 0)
             {
                 return false;
