@@ -63,8 +63,8 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
-        // Reads <Application.dataPath>/Resources/<path>.txt once; gives the asset named like the last path segment, else the
-        // file's first asset of the type; null for a missing file.
+        // Reads <Application.dataPath>/Resources/<path>.txt once; gives the asset named like the last
+        // path segment, else the file's first asset of the type; null for a missing file.
         public static Object Load(string path, Type systemTypeInstance)
         {
             string name = Application.dataPath + "/Resources/" + path + ".txt";
