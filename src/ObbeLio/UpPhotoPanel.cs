@@ -1,11 +1,20 @@
+using UnityEngine;
+using ObbeLio;
+
 namespace GameP.Controller
 {
     /// <summary>
-    /// The photo-upload panel's controller. AwakeUp has nothing to set up: no panel of it is made.
+    /// Keeps the photo-upload panel when "EventUpPhotoPanel" fires after AwakeUp.
     /// </summary>
     public class UpPhotoPanel
     {
         private static UpPhotoPanel _instance;
+        public static GameObject obj;
+
+        public UpPhotoPanel()
+        {
+
+        }
 
         public static UpPhotoPanel Instance
         {
@@ -21,6 +30,12 @@ namespace GameP.Controller
 
         public void AwakeUp()
         {
+            AppFacade.Instance.RegisterEventCommand("EventUpPhotoPanel", handler);
+        }
+
+        private void handler(UEvent evn)
+        {
+            obj = evn.eventParams as GameObject;
         }
     }
 }
