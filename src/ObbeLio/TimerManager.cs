@@ -25,11 +25,6 @@ namespace ObbeLio
             }
         }
 
-        public void RemoveTimerEvent(ITimerBehaviour timer)
-        {
-            timerList.Remove(timer);
-        }
-
         /// <summary>
         /// The list is copied first, so a timer may remove itself while it runs.
         /// </summary>
