@@ -77,16 +77,6 @@ public class ObjectInfo
 						break;
 					}
 				}
-				// The state may not report its clip yet; the controller's clips carry the same names.
-				if(actionAnimPath==string.Empty){
-					AnimationClip[] clips=ani.runtimeAnimatorController.animationClips;
-					for(int i=0;i<clips.Length;i++){
-						if(clips[i]!=null&&clips[i].name.Contains(GameManagerEx.actionAssetRootFolderName)&&clips[i].name.Contains("&")){
-							actionAnimPath=clips[i].name;
-							break;
-						}
-					}
-				}
 			}
 			if(ani.layerCount>1){
 				AnimatorStateInfo faceState=ani.GetCurrentAnimatorStateInfo(1);
