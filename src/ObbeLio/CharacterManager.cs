@@ -64,21 +64,13 @@ namespace ObbeLio
         /// Gives each of the first count names its character object: the live one already
         /// registered under that name, else an active clone of its base model's head rig, named
         /// by the key and registered. It is set as CharacterStructDic[name].CharacterObj. A name
-        /// that cannot be built is logged and skipped. action runs once, after all names.
+        /// without a description or base model is logged and skipped. action runs once, after all names.
         /// </summary>
         public void CharacterAssetManager(List<string> nameList, int count, Action action)
         {
             for (int i = 0; i < count && i < nameList.Count; i++)
             {
-                string name = nameList[i];
-                try
-                {
-                    BuildCharacter(name);
-                }
-                catch (Exception e)
-                {
-                    Util.LogError("CharacterManager: " + name + " not built: " + e);
-                }
+                BuildCharacter(nameList[i]);
             }
             action();
         }
