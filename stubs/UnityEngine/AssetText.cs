@@ -37,11 +37,9 @@ namespace UnityEngine
         // Short keys of the built-in components ("Type.key" -> member), checked up the type's bases.
         static readonly Dictionary<string, string> aliases = new Dictionary<string, string>
         {
-            { "Camera.ortho", "orthographic" }, { "Camera.size", "orthographicSize" }, { "Camera.fov", "fieldOfView" },
-            { "Camera.near", "nearClipPlane" }, { "Animator.controller", "runtimeAnimatorController" }, { "Animator.root", "applyRootMotion" },
+            { "Camera.fov", "fieldOfView" }, { "Animator.controller", "runtimeAnimatorController" }, { "Animator.root", "applyRootMotion" },
             { "ParticleSystem.play", "playOnAwake" }, { "Renderer.mesh", "sharedMesh" }, { "Renderer.material", "sharedMaterial" },
-            { "Renderer.materials", "sharedMaterials" }, { "SkinnedMeshRenderer.root", "rootBone" }, { "RectTransform.size", "sizeDelta" },
-            { "Text.size", "fontSize" }, { "Outline.distance", "effectDistance" }, { "CanvasScaler.ref", "referenceResolution" }
+            { "SkinnedMeshRenderer.root", "rootBone" }, { "RectTransform.size", "sizeDelta" }, { "Text.size", "fontSize" }
         };
 
         static Dictionary<string, Type> componentTypes;
@@ -152,8 +150,7 @@ namespace UnityEngine
         {
             AnimationClip clip = entry.kind == "clip" ? new AnimationClip { name = entry.name } : null;
             Material material = entry.kind == "material" ? new Material(entry.name) : null;
-            List<Vector3> vertices = new List<Vector3>(), normals = new List<Vector3>();
-            Texture2D texture = null;
+            List<Vector3> vertices = new List<Vector3>();
             foreach (Line line in entry.lines)
             {
                 foreach (string token in line.tokens)
@@ -168,12 +165,6 @@ namespace UnityEngine
                         case "clip.root": clip.rootSpeed = (float)Convert(value, typeof(float), line.no, null); break;
                         case "mesh.count": vertices.AddRange(new Vector3[(int)Convert(value, typeof(int), line.no, null)]); break;
                         case "mesh.v": vertices.AddRange((Vector3[])Convert(value, typeof(Vector3[]), line.no, null)); break;
-                        case "mesh.n": normals.AddRange((Vector3[])Convert(value, typeof(Vector3[]), line.no, null)); break;
-                        case "texture.size":
-                            Vector2 size = (Vector2)Convert(value, typeof(Vector2), line.no, null);
-                            texture = new Texture2D((int)size.x, (int)size.y);
-                            break;
-                        case "texture.file": texture = (Texture2D)ResolveAsset(value, typeof(Texture2D), line.no); break;
                         default:
                             if (material == null) throw Error(line.no, "unknown key '" + key + "' for a " + entry.kind);
                             if (value.StartsWith("tex:")) material.SetTexture(key, (Texture)ResolveAsset(value.Substring(4), typeof(Texture), line.no));
@@ -186,15 +177,12 @@ namespace UnityEngine
             if (material != null) return material;
             if (entry.kind == "mesh")
             {
-                while (normals.Count < vertices.Count) normals.Add(new Vector3(0f, 1f, 0f));
-                return new Mesh { name = entry.name, vertices = vertices.ToArray(), normals = normals.ToArray() };
+                Vector3[] normals = new Vector3[vertices.Count];
+                for (int i = 0; i < normals.Length; i++) normals[i] = new Vector3(0f, 1f, 0f);
+                return new Mesh { name = entry.name, vertices = vertices.ToArray(), normals = normals };
             }
-            if (texture == null)
-            {
-                texture = new Texture2D(2, 2);
-                for (int i = 0; i < texture.pixels.Length; i++) texture.pixels[i] = 255;
-            }
-            texture.name = entry.name;
+            Texture2D texture = new Texture2D(2, 2) { name = entry.name };
+            for (int i = 0; i < texture.pixels.Length; i++) texture.pixels[i] = 255;
             return texture;
         }
 
@@ -234,7 +222,6 @@ namespace UnityEngine
             GameObject root = GameObject.CreateAsset(entry.name);
             Dictionary<string, GameObject> objects = new Dictionary<string, GameObject> { { entry.name, root } };
             List<Action> values = new List<Action>();
-            List<GameObject> inactive = new List<GameObject>();
             foreach (Line line in entry.lines)
             {
                 if (line.tokens.Count == 0) continue;
@@ -246,7 +233,7 @@ namespace UnityEngine
                 for (; i < line.tokens.Count && line.tokens[i].Contains("="); i++)
                 {
                     string key = line.tokens[i].Substring(0, line.tokens[i].IndexOf('='));
-                    SetObjectKey(go, key, line.tokens[i].Substring(key.Length + 1), line.no, inactive);
+                    SetObjectKey(go, key, line.tokens[i].Substring(key.Length + 1), line.no);
                 }
                 Component component = null;
                 for (; i < line.tokens.Count; i++)
@@ -267,7 +254,6 @@ namespace UnityEngine
                 }
             }
             foreach (Action set in values) set();
-            foreach (GameObject go in inactive) go.SetActive(false);
             return root;
         }
 
@@ -281,7 +267,7 @@ namespace UnityEngine
             return objects[objectPath] = go;
         }
 
-        void SetObjectKey(GameObject go, string key, string value, int no, List<GameObject> inactive)
+        void SetObjectKey(GameObject go, string key, string value, int no)
         {
             switch (key)
             {
@@ -290,10 +276,7 @@ namespace UnityEngine
                     Vector3 e = (Vector3)Convert(value, typeof(Vector3), no, null);
                     go.transform.lr = Quaternion.Euler(e.x, e.y, e.z);
                     break;
-                case "q": go.transform.lr = (Quaternion)Convert(value, typeof(Quaternion), no, null); break;
                 case "scale": go.transform.localScale = (Vector3)Convert(value, typeof(Vector3), no, null); break;
-                case "tag": go.tag = value; break;
-                case "active": if (!(bool)Convert(value, typeof(bool), no, null)) inactive.Add(go); break;
                 default: throw Error(no, "unknown object key '" + key + "'");
             }
         }
@@ -368,7 +351,7 @@ namespace UnityEngine
                 }
                 if (type.IsValueType)
                 {
-                    // Vector2/3, Quaternion...: the float fields in declaration order.
+                    // Vector2, Vector3...: the float fields in declaration order.
                     object boxed = Activator.CreateInstance(type);
                     List<FieldInfo> fields = new List<FieldInfo>(type.GetFields(BindingFlags.Public | BindingFlags.Instance)).FindAll(f => f.FieldType == typeof(float));
                     string[] parts = value.Split(',');

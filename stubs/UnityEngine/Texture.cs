@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Texture, Texture2D and RenderTexture (the engine cannot run here):
 // textures are plain RGBA32 pixel buffers, decoded and encoded with StbImageSharp / StbImageWriteSharp.
-// Render textures hold no pixels; reading from one gives a constant colour.
+// Render textures hold no pixels; reading from one gives black.
 using System;
 using System.IO;
 using StbImageSharp;
@@ -44,13 +44,12 @@ namespace UnityEngine
             return true;
         }
 
-        // Copies the region from RenderTexture.active, whose pixels are one constant colour.
+        // Copies the region from RenderTexture.active, which holds no pixels: the region turns black.
         public void ReadPixels(Rect source, int destX, int destY)
         {
-            byte[] colour = RenderTexture.active != null ? RenderTexture.active.colour : RenderTexture.black;
             for (int y = Math.Max(destY, 0); y < Math.Min(destY + (int)source.height, height); y++)
                 for (int x = Math.Max(destX, 0); x < Math.Min(destX + (int)source.width, width); x++)
-                    Buffer.BlockCopy(colour, 0, pixels, (y * width + x) * 4, 4);
+                    Buffer.BlockCopy(RenderTexture.black, 0, pixels, (y * width + x) * 4, 4);
         }
 
         public void Apply() { }
@@ -76,7 +75,6 @@ namespace UnityEngine
         internal static readonly byte[] black = { 0, 0, 0, 255 };
         static int lastPtr;
 
-        internal byte[] colour = black;
         readonly IntPtr ptr = new IntPtr(++lastPtr);
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
