@@ -51,6 +51,7 @@ public class AvatarTests : IDisposable
         {
             if (dir != null && Directory.Exists(dir)) Directory.Delete(dir, true);
         }
+        Run.End();
     }
 
     static GameObject Avatar(string key) => DataStruct.CharacterStructDic[key].CharacterObj;

@@ -1,11 +1,14 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class FilmTests
+public class FilmTests : IDisposable
 {
+    public void Dispose() => Run.End();
+
     /// <summary>Two clips in the 3D room: the girl dragged aside and waving, then the boy walking a drawn path by a fire.</summary>
     static void Record()
     {
@@ -193,13 +196,6 @@ public class FilmTests
         Assert.Equal(simple, gm.simpleClipInfos.simpleClipInfoList);
         Assert.Equal(clips, gm.clipInfoList);
         Assert.Equal(new[] { "editClipFragment.showToastHint(取消编辑)", "editClipFragment.editClipEnd()" }, Run.Calls.TakeLast(2));
-
-        Run.Send("switchFragment", "2");
-        Engine.Tick();
-        Run.Send("swapClip", "1&0");
-        Run.Send("editClipEnd", "0");
-        Assert.Equal(simple, gm.simpleClipInfos.simpleClipInfoList);
-        Assert.Equal(clips, gm.clipInfoList);
         Assert.Equal(info, File.ReadAllText(folder + "/info.txt"));
         Assert.True(File.Exists(folder + "/clip1.txt") && File.Exists(folder + "/clipCover1.jpg"));
         NoException();

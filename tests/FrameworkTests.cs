@@ -1,10 +1,13 @@
+using System;
 using System.Collections.Generic;
 using ObbeLio;
 using UnityEngine;
 using Xunit;
 
-public class FrameworkTests
+public class FrameworkTests : IDisposable
 {
+    public void Dispose() => Run.End();
+
     readonly List<string> seen = new List<string>();
 
     void Second(UEvent e)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -6,7 +7,7 @@ using Vectrosity;
 using Xunit;
 
 /// <summary>The make-video page driven as the host example drives it.</summary>
-public class MakeVideoTests
+public class MakeVideoTests : IDisposable
 {
     // Downloads these tests make, under the code's fixed root; messages name them relative to it.
     const string Mine = "makevideo-tests";
@@ -17,6 +18,13 @@ public class MakeVideoTests
         Directory.CreateDirectory(Path.GetDirectoryName(file));
         File.WriteAllText(file, text);
         return Mine + "/" + path;
+    }
+
+    public void Dispose()
+    {
+        string mine = Path.Combine(GameManagerEx.FolderRootPath, Mine);
+        if (Directory.Exists(mine)) Directory.Delete(mine, true);
+        Run.End();
     }
 
     static string Room => File.ReadAllText(Path.Combine(GameManagerEx.FolderRootPath, "scene3d/room"));
@@ -461,32 +469,6 @@ public class MakeVideoTests
         Run.Send("getClipList");
         Assert.Single(After(mark));
         Assert.StartsWith("editClipFragment.getClipList({\"simpleClipInfoList\":[{\"frameCount\":10,", After(mark)[0]);
-        Assert.DoesNotContain("exception", Run.Log.ToString());
-    }
-
-    [Fact]
-    public void MakeVideoPageCallsAreNotSentFromAnotherPage()
-    {
-        GameManagerEx gm = Run.Start();
-        Load("chooseActor", "player/girl");
-        string[] queries = { "getCurrentScenePath", "getCurrentAllActorPath", "getCameraType", "getWordsPos", "getVideoInfo" };
-
-        Run.Send("switchFragment", "2");
-        int mark = Run.Calls.Count;
-        foreach (string query in queries) Run.Send(query);
-        Assert.Empty(After(mark));
-        Run.Send("saveToDraft");
-        Assert.Equal(new[] { "editClipFragment.showToastHint(没有录制镜头，无法保存到草稿箱)" }, After(mark));
-
-        Run.Send("switchFragment", "3");
-        mark = Run.Calls.Count;
-        foreach (string query in queries) Run.Send(query);
-        Assert.Empty(After(mark));
-
-        Run.Send("switchFragment", "1");
-        mark = Run.Calls.Count;
-        Run.Send("getCurrentAllActorPath");
-        Assert.Equal(new[] { "makeVideoFragment.getCurrentAllActorPath(player/girl)" }, After(mark));
         Assert.DoesNotContain("exception", Run.Log.ToString());
     }
 

@@ -8,8 +8,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class PanelTests
+public class PanelTests : IDisposable
 {
+    public void Dispose() => Run.End();
+
     /// <summary>
     /// Points the program at a copy of Assets/ in the test's data folder and lists two models in its
     /// FacePack.txt, each with its camera image (JPG) and model image (PNG); returns the FacePack folder.

@@ -23,13 +23,20 @@ public static class Run
         if (data == null)
         {
             AndroidJavaObject.Out = TextWriter.Null;
-            data = Path.Combine(Path.GetTempPath(), "host-tests", Guid.NewGuid().ToString("N"));
+            data = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
             Program.InstallDownloads();
         }
         Data = data;
         GameManagerEx gm = HostScene.Build(Data);
         Engine.Tick();
         return gm;
+    }
+
+    /// <summary>Removes the data folder the test ran on; each test class's Dispose calls it.</summary>
+    public static void End()
+    {
+        if (Data != null && Directory.Exists(Data)) Directory.Delete(Data, true);
+        Data = null;
     }
 
     /// <summary>An Android message, then one frame, as the host's "&lt;method&gt; [argument]" command.</summary>

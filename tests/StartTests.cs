@@ -1,10 +1,13 @@
+using System;
 using System.Linq;
 using ObbeLio;
 using UnityEngine;
 using Xunit;
 
-public class StartTests
+public class StartTests : IDisposable
 {
+    public void Dispose() => Run.End();
+
     [Fact]
     public void StartUpShowsTheDefaultSceneAndStartsTheAvatarFramework()
     {
