@@ -2383,7 +2383,12 @@ public class GameManagerEx : MonoBehaviour
                 }
                 if (FLAG) {
                     getVideoInfo();
-                    clipIndex = simpleClipInfos.simpleClipInfoList.Count;
+                    // The next clip takes the number after the highest one kept; the count would
+                    // give a kept clip's number again once an earlier clip was deleted.
+                    clipIndex = 0;
+                    foreach (SimpleClipInfo simpleClipInfo in simpleClipInfos.simpleClipInfoList) {
+                        clipIndex = Math.Max(clipIndex, int.Parse(simpleClipInfo.clipName.Replace("clip", string.Empty).Replace(".txt", string.Empty)));
+                    }
                     if (clipInfoList.Count != 0) {
                         loadLastFrame();
                     }

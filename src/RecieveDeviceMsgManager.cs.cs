@@ -178,8 +178,8 @@ public class RecieveDeviceMsgManager : MonoBehaviour
 		if (sendDeviceMsgManager.Ajo != null) {
 			sendDeviceMsgManager.Ajo.Dispose ();
 		}
-		if (sendDeviceMsgManager.Jo != null) {
-			sendDeviceMsgManager.Jo.Dispose ();
+		if (sendDeviceMsgManager.Jc != null) {
+			sendDeviceMsgManager.Jc.Dispose ();
 		}
 		sendDeviceMsgManager.Jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 		sendDeviceMsgManager.Ajo = sendDeviceMsgManager.Jc.GetStatic<AndroidJavaObject> ("currentActivity");
@@ -402,7 +402,7 @@ public class RecieveDeviceMsgManager : MonoBehaviour
 		// 0.5..1; type 2 sets gloss to 1 - p, so a higher value gives less gloss. Other types are
 		// ignored.
 		int skinType = int.Parse (prams.Split (sp) [0]);
-		float progress = float.Parse (prams.Split (sp) [1]);
+		float progress = float.Parse (prams.Split (sp) [1], System.Globalization.CultureInfo.InvariantCulture);
 		Transform skinTransform = DataStruct.CharacterStructDic[DataStruct.GetJsonCharacterNameList[0]].CharacterObj.transform.FindChild ("skin");
 		Material material = skinTransform.GetComponent<Renderer> ().sharedMaterial;
 		if (skinType == 1) {

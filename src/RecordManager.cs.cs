@@ -23,11 +23,8 @@ public class RecordManager : MonoBehaviour
 		Transform parent = gameManager.parentTrans;
 		for (int i = 0; i < parent.childCount; i++) {
 			Transform child = parent.GetChild (i);
-			// Inactive children are skipped, so an object hidden for some frames has fewer frame
-			// entries than the clip's frame count.
-			if (!child.gameObject.activeSelf) {
-				continue;
-			}
+			// Inactive children are recorded too, so every object keeps one frame entry per
+			// clip frame and replay finds its pose at the clip's frame index.
 			ObjectInfoPerFrame objInfo = new ObjectInfoPerFrame (child.gameObject);
 			ObjectInfo findObjInfo = null;
 			for (int j = 0; j < clipInfo.objectInfos.Count; j++) {

@@ -176,6 +176,17 @@ public class FilmTests : IDisposable
         Assert.True(File.Exists(folder + "/clip2.txt"));
         Assert.Equal(JsonUtility.ToJson(gm.simpleClipInfos), File.ReadAllText(folder + "/info.txt"));
         Assert.Equal("clip2.txt", JsonUtility.FromJson<SimpleClipInfoList>(File.ReadAllText(folder + "/info.txt")).simpleClipInfoList.Single().clipName);
+
+        // Restored in a fresh start, the next clip takes a new number and leaves clip2 as it was.
+        string kept = File.ReadAllText(folder + "/clip2.txt");
+        gm = Run.Start(Run.Data);
+        Run.Send("resumeFromDraft", folder);
+        Engine.Tick(10);
+        Run.Send("beginAction");
+        Engine.Tick(3);
+        Run.Send("stopAction");
+        Assert.Equal(new[] { "clip2.txt", "clip3.txt" }, gm.simpleClipInfos.simpleClipInfoList.Select(s => s.clipName));
+        Assert.Equal(kept, File.ReadAllText(folder + "/clip2.txt"));
         NoException();
     }
 
