@@ -255,6 +255,12 @@ public class AvatarTests : IDisposable
         Engine.Tick(20);
         Assert.False(head.Find("f1_hair_01").gameObject.activeSelf);
         Assert.Equal(4, Run.Calls.Count);
+
+        // Another avatar given the same hair starts from the hair's own mesh, not from the reshaped one.
+        Run.Send("ShowAvatar", male + "&m");
+        AvatarEvent(male, "hair", "f1_hair_01");
+        Engine.Tick(20);
+        Assert.Equal(DataStruct.HairGlassVector3Dic[female + "_f1_hair_01"].Values, DataStruct.HairGlassVector3Dic[male + "_f1_hair_01"].Values);
         Assert.DoesNotContain("exception", Run.Log.ToString());
     }
 
@@ -297,6 +303,27 @@ public class AvatarTests : IDisposable
         Run.Send("ShowAvatar", male + "&m");
         Assert.Equal(new[] { male }, DataStruct.GetJsonCharacterNameList);
         Assert.Equal(2, Run.Calls.Count);
+        Assert.DoesNotContain("exception", Run.Log.ToString());
+    }
+
+    [Fact]
+    public void ARequestThatBuildsNothingLetsTheNextOneThrough()
+    {
+        Start();
+        File.WriteAllText(female + "/avatar_test_f.txt", "{\"characterlist\":[]}");
+
+        // A description that lists no avatar, then a part change for an avatar that is not loaded.
+        Run.Send("ShowAvatar", female + "&f");
+        AvatarEvent("nobody", "hair", "f1_hair_01");
+        Run.Send("ShowAvatar", male + "&m");
+        Assert.Equal(new[] { male }, DataStruct.GetJsonCharacterNameList);
+        Assert.NotNull(Avatar(male));
+
+        // A part type that no step knows.
+        AvatarEvent(male, "shoes", "f1_hair_01");
+        Engine.Tick(20);
+        Run.Send("ShowAvatar", "&f");
+        Assert.Equal(new[] { "TSK-WEU-IRVSZLYJ-OCQ" }, DataStruct.GetJsonCharacterNameList);
         Assert.DoesNotContain("exception", Run.Log.ToString());
     }
 

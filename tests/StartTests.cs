@@ -20,6 +20,11 @@ public class StartTests : IDisposable
         Assert.NotNull(characters.Get("female"));
         Assert.NotNull(characters.Get("male"));
         Assert.Contains("activity.unityInitComplte()", Run.Calls);
+
+        // A second init, with the base heads already registered, reports complete again.
+        Run.Calls.Clear();
+        GameController.Instance.OnInitOK();
+        Assert.Contains("activity.unityInitComplte()", Run.Calls);
         Assert.DoesNotContain("exception", Run.Log.ToString());
     }
 

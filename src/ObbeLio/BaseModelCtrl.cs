@@ -110,9 +110,10 @@ namespace ObbeLio
         }
         private void InitializeModelEvent()
         {
-            // When no model was accepted, this returns without starting any load.
+            // When no model was accepted, no load starts and LoadPrefab is reported at once.
             if (!Util.BolListValue<string>(modelList))
             {
+                EventIsOver("InitializeModelEnd", "LoadPrefab");
                 return;
             }
             // Loading starts at the last index and works backward. With ["a","b","c"], c loads
@@ -132,9 +133,7 @@ namespace ObbeLio
             {
                 if (number != 0)
                 {
-                    // The name is lowercased before the lookup in dic, so an entry is found only
-                    // when its catalogue name was already lowercase.
-                    string modelName = modelList[number - 1].ToLower().ToString();
+                    string modelName = modelList[number - 1].ToString();
                     number--;
                     if (modelName == string.Empty)
                     {
@@ -206,6 +205,11 @@ namespace ObbeLio
                             LoadPrefab(modelList, number, action);
                         });
                     }
+                    else
+                    {
+                        // Already registered, e.g. by an earlier run: the walk moves on.
+                        LoadPrefab(modelList, number, action);
+                    }
                 }
                 else
                 {
@@ -231,7 +235,7 @@ namespace ObbeLio
                 modelBasicFileValue = DataStruct.ModelBasicFileValueDic[modelName];
             }
             List<string> tempDataList = new List<string>();
-            if (modelBasicFileValue.skinIndexPath != string.Empty)
+            if (modelBasicFileValue != null && modelBasicFileValue.skinIndexPath != string.Empty)
             {
                 tempDataList = Util.GetFileTextVlaue(DataStruct.CommonAssetPath + modelBasicFileValue.skinIndexPath + "/MorphInfo.txt");
                 DataStruct.MorphInfo.Add(go.name, tempDataList);
@@ -249,6 +253,10 @@ namespace ObbeLio
             if (DataStruct.ModelBasicFileValueDic.ContainsKey(modelName))
             {
                 modelBasicFileValue = DataStruct.ModelBasicFileValueDic[modelName];
+            }
+            if (modelBasicFileValue == null)
+            {
+                return;
             }
             SkinnedMeshRenderer Target1 = Util.Get<SkinnedMeshRenderer>(go, DataStruct.HeadSkinName[0]);
             SkinnedMeshRenderer Target2 = Util.Get<SkinnedMeshRenderer>(go, DataStruct.HeadSkinName[1]);
@@ -276,10 +284,12 @@ namespace ObbeLio
                     if (modelName == string.Empty)
                     {
                         GetBasicIconFileInfo(modelList, number, action);
+                        return;
                     }
                     if (!DataStruct.ModelBasicFileValueDic.ContainsKey(modelName))
                     {
                         GetBasicIconFileInfo(modelList, number, action);
+                        return;
                     }
                     ModelBasicFileValue tempModelBasicFileValue = DataStruct.ModelBasicFileValueDic[modelName];
                     string tempIconFilePath = tempModelBasicFileValue.iconFilePath.ToString();
@@ -424,10 +434,12 @@ namespace ObbeLio
                     if (modelName == string.Empty)
                     {
                         GetBasicAnimFileInfo(modelList, number, action);
+                        return;
                     }
                     if (!DataStruct.ModelBasicFileValueDic.ContainsKey(modelName))
                     {
                         GetBasicAnimFileInfo(modelList, number, action);
+                        return;
                     }
                     ModelBasicFileValue tempModelBasicFileValue = DataStruct.ModelBasicFileValueDic[modelName];
                     if (Util.FileIsExistence(DataStruct.CommonAssetPath + tempModelBasicFileValue.basicAnimFile + ".txt"))
@@ -496,10 +508,12 @@ namespace ObbeLio
                     if (modelName == string.Empty)
                     {
                         GetBasicFaceFileInfo(modelList, number, action);
+                        return;
                     }
                     if (!DataStruct.ModelBasicFileValueDic.ContainsKey(modelName))
                     {
                         GetBasicFaceFileInfo(modelList, number, action);
+                        return;
                     }
                     ModelBasicFileValue tempModelBasicFileValue = DataStruct.ModelBasicFileValueDic[modelName];
                     string tempTxtFilePath = tempModelBasicFileValue.txtFilePath.ToString();

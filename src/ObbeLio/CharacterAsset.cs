@@ -269,6 +269,13 @@ namespace ObbeLio
 				bol = true;
 			}
 			CreateAsset(suitName,tagObj.transform,hips,bol,matList,(List<string> list)=>{
+				// A build that made nothing keeps the old suit on and records nothing, so the suit
+				// is tried again on the next request.
+				if(!Util.BolListValue(list))
+				{
+					action();
+					return;
+				}
 				if(oldAllSuitMatObjsDic.ContainsKey(suitName))
 				{
 					oldAllSuitMatObjsDic[suitName] = list;
@@ -278,7 +285,7 @@ namespace ObbeLio
 				}
 
 				// The records for the current suit and its objects are written before the old suit
-				// is hidden, so a failed or empty build still records the new suit as current.
+				// is hidden.
 				if(AllAssetDic.ContainsKey(characterName))
 				{
 					AllAssetDic[characterName] = suitName;
@@ -318,8 +325,7 @@ namespace ObbeLio
 						if(obj == null)
 						{
 							// A missing instance, target or hips still calls back with an empty
-							// list, so the chain carries on and that empty list is cached for the
-							// suit.
+							// list, so the chain carries on.
 							action(strList); 
 						}else{
 							if(tagObj == null)
@@ -409,10 +415,9 @@ namespace ObbeLio
 							}
 
 						}
-						// The callback runs without recursing, so only the last character in
-						// goLists is processed and the finish event goes out after that single
-						// one.
-						action();
+						// The walk goes on to the next character; the finish event goes out once
+						// every character in goLists is set.
+						CharacterBonesBodySet(goLists,number,action);
 					});
 				}else
 				{

@@ -157,8 +157,8 @@ namespace ObbeLio {
 		************************************************************/
 		void  SingleMaterials (UEvent evn) {
 			// This flag gates StartUpCharacter and SingleMaterials. Each sets it to false, and
-			// only CharacterCreateFinish sets it back to true. A request that arrives while a
-			// build is still running is dropped, not queued.
+			// CharacterCreateFinish, or a request that builds nothing, sets it back to true. A
+			// request that arrives while a build is still running is dropped, not queued.
 			if (!bolGenerated)
 				return;
 			bolGenerated = false;
@@ -218,9 +218,15 @@ namespace ObbeLio {
 							}, null)
 						);
 
+					} else {
+						bolGenerated = true;
 					}
+				} else {
+					bolGenerated = true;
 				}
 
+			} else {
+				bolGenerated = true;
 			}
 
 		}
@@ -240,14 +246,17 @@ namespace ObbeLio {
 
 			//解析Json并保存到字典DataStruct
 			curRoot = CharacterJson.Instance.CharacterInfoJson (filepath,filecontent, delegate (CharacterAppearanceList Json) {
-				// When parsing fails, the callback returns without resetting bolGenerated.
+				// When parsing fails or no character is listed, nothing is built and the gate
+				// reopens.
 				if (Json == null) {
+					bolGenerated = true;
 					return;
 				}
 
 				currJson = filecontent;
 				/* 加载Unity资源 */
 				if (!Util.BolListValue (DataStruct.GetJsonCharacterNameList)) {
+					bolGenerated = true;
 					return;
 				}
 
@@ -278,6 +287,7 @@ namespace ObbeLio {
 
 			CharacterJson.Instance.SingleMaterialsJson (basejson, comparasonjson, typeName, character, delegate (CharacterAppearanceList Json, string str) {
 				if (Json == null) {
+					bolGenerated = true;
 					return;
 				}
 
@@ -288,8 +298,8 @@ namespace ObbeLio {
 					obj = DataStruct.CharacterStructDic [character].CharacterObj;
 				}
 
-				// If the character is missing or inactive, nothing is queued and
-				// CharacterCreateFinish is never reached. In that case bolGenerated stays false.
+				// If the character is missing or inactive, or the part type is unknown, nothing is
+				// queued and bolGenerated is set back to true here.
 				if (obj != null && obj.activeSelf) {
 					string modelname = DataStruct.CharacterStructDic [character].baseModeoInfo.baseModelName.ToString ();
 					// The model's "_reset" animation must complete before the part queue starts.
@@ -315,9 +325,13 @@ namespace ObbeLio {
 								Util.AddQueueType ("CharacterEventList", typeof (CharacterHairGlass));
 								AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactStart", "glass", goLists));
 								break;
-
+							default:
+								bolGenerated = true;
+								break;
 						}
 					});
+				} else {
+					bolGenerated = true;
 				}
 			});
 		}

@@ -64,7 +64,7 @@ namespace ObbeLio
                     bol = true;
                     break;
             }
-            if (bol == true) 
+            if (bol == true && dataList != null) 
             {
                 HairGlassAssetManager (dataList, dataList.Count, delegate() 
                 {
@@ -139,7 +139,7 @@ namespace ObbeLio
                     bol = true;
                     break;
             }
-            if (bol == true) 
+            if (bol == true && dataList != null) 
             {
                 HairGlassMeshManager (dataList, dataList.Count, delegate() 
                 {
@@ -612,8 +612,10 @@ namespace ObbeLio
                         } 
                         else 
                         {
-                            // On first sight of this renderer, its unadjusted vertices are cached
-                            // before HairAdjustment changes them.
+                            // On first sight of this renderer, it gets its own copy of the mesh,
+                            // whose unadjusted vertices are cached before HairAdjustment changes
+                            // them; a mesh shared with another character stays as it was.
+                            sMRender.sharedMesh = UnityEngine.Object.Instantiate(sMRender.sharedMesh);
                             Vector3[] v3Array = null;
                             v3Array = sMRender.sharedMesh.vertices;
                             skinDic.Remove (sMRender.name);

@@ -82,6 +82,7 @@ namespace ObbeLio
                 strlist = DataStruct.MorphInfo[baiscModelName];
 
                 if (strlist == null || m_ObjIndexlist == null) {
+                    fp.Close();
                     return;
                 }
 
