@@ -107,15 +107,17 @@ public class PanelTests : IDisposable
     }
 
     [Fact]
-    public void AModelWithoutItsDescriptionFileSwitchesItsToggleOff()
+    public void AModelWithoutItsDescriptionFileSwitchesItsToggleOffAndOneWithoutItsImageIsLeftOut()
     {
         Run.Start();
         string pack = FacePack();
         File.Delete(pack + "default_female/default_female.txt");
+        File.Delete(pack + "TSK-WEU-IRVSZLYJ-OCQ/TSK-WEU-IRVSZLYJ-OCQ.png");
         bool started = false;
         AppFacade.Instance.RegisterEventCommand("EventStartUpCharacter", e => started = true);
         GameObject panel = Send("ModelListPanelCtrl", typeof(ModelListPanelCtrl), null, "ButtonCanvas/ModelListPanel");
 
+        Assert.Equal(1, panel.transform.Find("ScrollView/Grid").childCount);
         Toggle toggle = panel.transform.Find("ScrollView/Grid/default_female_Item").GetComponent<Toggle>();
         toggle.isOn = true;
         Click(panel, toggle.gameObject);

@@ -22,7 +22,7 @@ namespace ObbeLio
 
         /// <summary>
         /// Static and keyed by the parent's name, so wait icons can be closed by name from any
-        /// sender; two parents with the same name make Add throw.
+        /// sender; a second icon under the same name replaces the first.
         /// </summary>
         public static Dictionary<string, GameObject> waitIconDic = new Dictionary<string, GameObject>();
 
@@ -55,7 +55,8 @@ namespace ObbeLio
         {
             Debug.Log("实例化了挡板");
             // Needs goMaskChangeClothPrefab set by MaskClothPanel first; otherwise Instantiate
-            // gets null.
+            // gets null. A mask still open is replaced, not left behind.
+            GameObject.Destroy(goMaskChangeCloth);
             goMaskChangeCloth = GameObject.Instantiate(goMaskChangeClothPrefab) as GameObject;
             goMaskChangeCloth.name = goMaskChangeClothPrefab.name;
 
@@ -100,7 +101,11 @@ namespace ObbeLio
                         goClone.transform.SetParent(goWaitParent.transform);
                         goClone.transform.localScale = Vector3.one;
                         goClone.transform.localPosition = Vector3.zero;
-                        waitIconDic.Add(goClone.name, goClone);
+                        if (waitIconDic.ContainsKey(goClone.name))
+                        {
+                            GameObject.Destroy(waitIconDic[goClone.name]);
+                        }
+                        waitIconDic[goClone.name] = goClone;
                     }
                 });
         }
@@ -108,10 +113,11 @@ namespace ObbeLio
         void OpenRotateIcon(UEvent evn)
         {
             // Loaded from Resources on each open; goRotateIcon holds only the last clone, so a
-            // second open before a close leaves the first one on screen.
+            // second open before a close destroys the first one.
             GameObject goRotateIconSource = (GameObject)Resources.Load("RotateWait/RotateIcon", typeof(GameObject));
             if (goRotateIconSource != null && goMaskCanvasParent != null)
             {
+                GameObject.Destroy(goRotateIcon);
                 goRotateIcon = GameObject.Instantiate(goRotateIconSource);
                 goRotateIcon.SetActive(true);
                 goRotateIcon.transform.SetParent(goMaskCanvasParent.transform);

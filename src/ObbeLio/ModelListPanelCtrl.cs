@@ -277,8 +277,8 @@ namespace ObbeLio
             string metadataFileName = m_BaseDownloadingURL + "FacePack.txt";
             if (Util.FileIsExistence(metadataFileName))
             {
-                // Rebuilt from file each Execute; lines whose camera image fails to load are
-                // skipped.
+                // Rebuilt from file each Execute; lines whose camera or model image fails to load
+                // are skipped.
                 modelT2d.Clear();
                 using (StreamReader sr = new StreamReader(metadataFileName))
                 {
@@ -303,7 +303,7 @@ namespace ObbeLio
                             Debug.Log("====>PNG PATH =" + m_BaseDownloadingURL + modelImageName + "/" + modelImageName + ".png");
                             textureCameraImage = textProcessing.LoadTexture(m_BaseDownloadingURL + modelImageName + "/" + cameraImageName + ".jpg");
                             textureModelImage = textProcessing.LoadTexture(m_BaseDownloadingURL + modelImageName + "/" + modelImageName + ".png");
-                            if (textureCameraImage != null)
+                            if (textureCameraImage != null && textureModelImage != null)
                             {
                                 ModelImageList modelImageList = new ModelImageList();
                                 textureCameraImage.name = cameraImageName.ToString();
@@ -406,7 +406,10 @@ namespace ObbeLio
             this.AlbumCameraManager.CallBack_PickImage_With_Base64 -= callback_PickImage_With_Base64;
             this.AlbumCameraManager.CallBack_ImageSavedToAlbum -= callback_imageSavedToAlbum;
             GameObject.Destroy(goModelListPanel);
-            GameObject.Destroy(ModelListPanel.gridParent);
+            if (ModelListPanel.gridParent != null)
+            {
+                GameObject.Destroy(ModelListPanel.gridParent.gameObject);
+            }
         }
     }
 }

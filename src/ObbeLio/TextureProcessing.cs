@@ -30,8 +30,14 @@ namespace ObbeLio
                     s = new Texture2D(1, 1);
                     byte[] bytes = null;
                     bytes = fileStreamReadImage.GetByteFromPath(path);
-                    s.LoadImage(bytes);
-                    s.name = string.Empty;
+                    if (!s.LoadImage(bytes))
+                    {
+                        s = null;
+                    }
+                    else
+                    {
+                        s.name = string.Empty;
+                    }
                     fileStreamReadImage.Close();
                 }
                 else
@@ -44,7 +50,7 @@ namespace ObbeLio
             {
                 Util.LogError("log.LoadTexture err " + e);
             }
-            // This is null when the file is missing or reading or decoding throws.
+            // This is null when the file is missing, reading throws or the data is no image.
             return s;
         }
 
@@ -66,6 +72,7 @@ namespace ObbeLio
                 screenShot.ReadPixels(rect, 0, 0);
                 screenShot.Apply();
                 Util.SavePngTexturet(screenShot, filePath);
+                UnityEngine.Object.Destroy(screenShot);
                 FileInfo fileInfo = new FileInfo(filePath);
                 if (!fileInfo.Exists)
                 { Debug.Log("log.图片不存在=========>filePath=" + filePath); }
