@@ -377,7 +377,7 @@ public class GameManagerEx : MonoBehaviour
     public GameObject changeEquipLevelScene;
 
     public Camera changeEquipCamera;
-    private float rateWhenRecordVideo = 30;
+    private float rateWhenRecordVideo = frameRate;
     void Awake() {
         instance = this;
         Application.targetFrameRate = frameRate;
@@ -1451,7 +1451,7 @@ public class GameManagerEx : MonoBehaviour
         yield return new WaitForEndOfFrame();//这时锚点才计算出来
         //使用屏幕截图截取指定位置与大小的屏幕截图 传入指定图片路径
         int coverWidth = (int)Screen.width / 3;
-        int coverHeight = (int)(coverWidth * 1.0f / 16 * 9);
+        int coverHeight = (int)(coverWidth * 1.0f / screenWidthRate * screenHeightRate);
         captureCamera(new Rect(0, 0, coverWidth, coverHeight), simpleClipInfo.coverPath);
     }
     public void setFilmName(string filmName) {

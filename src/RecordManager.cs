@@ -138,7 +138,7 @@ public class RecordManager : MonoBehaviour
 						// 在动作没有移动到现在的特效绑点之前都需要计时，这样才能特效
 						if (ps != null && frameInfo.specialTime != -1 && ps.IsAlive ()) {
 							// time/deltaTime/fixedTime每次videoPostProcess还未recordFrame就会调用此方法，所以使用固定帧率
-							float deltaTime = 1/30.0f;
+							float deltaTime = 1f / GameManagerEx.frameRate;
 							ps.Simulate (deltaTime, true, false);
 						}
 						Time.timeScale = oldTimeScale;
@@ -167,7 +167,7 @@ public class RecordManager : MonoBehaviour
 			// 记录交互对象和人物的信息
 			recordObjectsInfo (1);
 			// 是否录制的部分已经超时，现在界面是 => 最多拍摄五分钟，达到最大值不能继续录制
-			if (gameManager.recordTime >= 300f) {
+			if (gameManager.recordTime >= GameManagerEx.recordTotalTime) {
 				gameManager.sendDeviceMsgManager.sendToastHint("录制时间达到最大值，不能继续录制");
 				gameManager.stopAction ();
 			}

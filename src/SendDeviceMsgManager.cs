@@ -124,13 +124,11 @@ public class SendDeviceMsgManager : MonoBehaviour
     {
         if (isPageOfMakeVideo)
         {
-            // The second argument is always 300.0, so the host receives the pair (recordTime,
-            // 300).
-            float Time = 300.0f;
-
+            // The second argument is the recording limit, so the host receives the pair
+            // (recordTime, 300).
 	        if (jo != null)
             {
-                jo.Call("noticeUpdateProgess", new object[] { recordTime, Time });
+                jo.Call("noticeUpdateProgess", new object[] { recordTime, GameManagerEx.recordTotalTime });
             }
 
         }
