@@ -105,8 +105,7 @@ public class GameManagerEx : MonoBehaviour
     {
         get
         {
-            string url = "file://" + FolderRootPath;
-            return url; ;
+            return "file://" + FolderRootPath;
         }
     }
 
@@ -115,9 +114,7 @@ public class GameManagerEx : MonoBehaviour
     {
         get
         {
-            string path = string.Empty;
-            path = Application.persistentDataPath;
-            return path;
+            return Application.persistentDataPath;
         }
     }
     [HideInInspector]
@@ -128,8 +125,7 @@ public class GameManagerEx : MonoBehaviour
             return null;
         }
         
-        string fullPath = Path.Combine(FileRootPath, path);
-        return fullPath;
+        return Path.Combine(FileRootPath, path);
     }
     
     /// <summary>
@@ -491,8 +487,7 @@ public class GameManagerEx : MonoBehaviour
 
     public ClipInfo readDataFromFile(string filePath) {
         string readJson = fileManager.readTextFromFile(filePath);
-        ClipInfo newClipInfo = JsonUtility.FromJson<ClipInfo>(readJson);
-        return newClipInfo;
+        return JsonUtility.FromJson<ClipInfo>(readJson);
     }
     void saveJsonToFile(string fileName, string jsonStr) {
         fileManager.checkAndCreateFolder(getFilmFolder());
@@ -1450,7 +1445,7 @@ public class GameManagerEx : MonoBehaviour
         clipInfoList.Add(currentClipInfo);
         yield return new WaitForEndOfFrame();//这时锚点才计算出来
         //使用屏幕截图截取指定位置与大小的屏幕截图 传入指定图片路径
-        int coverWidth = (int)Screen.width / 3;
+        int coverWidth = Screen.width / 3;
         int coverHeight = (int)(coverWidth * 1.0f / screenWidthRate * screenHeightRate);
         captureCamera(new Rect(0, 0, coverWidth, coverHeight), simpleClipInfo.coverPath);
     }
@@ -1795,7 +1790,7 @@ public class GameManagerEx : MonoBehaviour
         sendDeviceMsgManager.dismissLoadingDialog();
     }
     public void cacheDefaultScene() {
-        SceneObjects sObj = new SceneObjects(defaultSceneName, (int)SceneType_.SceneType2D);
+        SceneObjects sObj = new SceneObjects(defaultSceneName, SceneType_.SceneType2D);
         scenePool.Add(sObj);
         sObj.setActive(false);
         sObj.setParent(parentTransNotActive);
@@ -1951,7 +1946,6 @@ public class GameManagerEx : MonoBehaviour
         AnimationClip animationClip = findCacheAnimationClipByName(actionPath + "&" + assetName);
         if (animationClip == null) {
             if (animationPool.Count >= MAX_CONTROLLER_COUNT) {
-                AnimationClip clip = animationPool[0];
                 animationPool.RemoveAt(0);
             }
 
@@ -2412,7 +2406,7 @@ public class GameManagerEx : MonoBehaviour
                 return;
             }
             if (selectActor != null) {
-                Vector3 topWorldPos = selectActor.transform.Find("topPos").transform.position;
+                Vector3 topWorldPos = selectActor.transform.Find("topPos").position;
                 Vector3 topScreenPos = nowCamera.WorldToScreenPoint(topWorldPos);
                 if (controlType != ControlType_.ControlTypeRotateMode && controlType != ControlType_.ControlTypeMovePathMode) {
                     if (sceneType == SceneType_.SceneType3D) {

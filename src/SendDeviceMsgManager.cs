@@ -145,7 +145,7 @@ public class SendDeviceMsgManager : MonoBehaviour
 			
 			if ( jo != null )
 			{
-				jo.Call("getClipList", new object[]{JsonUtility.ToJson(GameManagerEx.instance.simpleClipInfos)});
+				jo.Call("getClipList", new object[]{jsonString});
 			}
         }
     }

@@ -64,8 +64,7 @@ namespace ObbeLio
                 // entries with the same name are ignored here.
                 if (!dic.ContainsKey(tempModelName))
                 {
-                    string[] TEM = new string[2] { tempModelhead, tepModelBody };
-                    dic.Add(tempModelName, TEM);
+                    dic.Add(tempModelName, new string[2] { tempModelhead, tepModelBody });
                     modelList.Add(tempModelName);
                 }
                 ModelBasicFile m_BasicFile = DataStruct.AllModelInfo[i].basicFile;
@@ -149,7 +148,6 @@ namespace ObbeLio
                     if (!CharacterManager.Get(modelName))
                     {
                         Transform Target = null;
-                        Transform bodyTarget = null;
                         Transform[] hips = null;
                         // The next model is loaded only from inside this callback, so bundle loads
                         // run one at a time rather than in parallel.

@@ -169,7 +169,7 @@ namespace ObbeLio
 			{
 				if(number != 0)
 				{
-					GameObject go = goLists[number-1].gameObject;
+					GameObject go = goLists[number-1];
 					number--;
 					string characterName = go.name.ToString();
 					// The character's name must be a key in CharacterStructDic, or this indexer
@@ -210,7 +210,7 @@ namespace ObbeLio
 			{
 				if(number != 0)
 				{
-					GameObject go = goLists[number-1].gameObject;
+					GameObject go = goLists[number-1];
 					number--;
 					string characterName = go.name.ToString();
 					string matName = DataStruct.CharacterStructDic[characterName].hairBaseConfig.baseMatName.ToString();
@@ -330,7 +330,7 @@ namespace ObbeLio
 			{
 				if(number != 0)
 				{
-					GameObject go = goLists[number-1].gameObject;
+					GameObject go = goLists[number-1];
 					number--;
 					string characterName = go.name.ToString();
 					List<GameObject> objList = new List<GameObject>();
@@ -357,7 +357,7 @@ namespace ObbeLio
 			{
 				if(number != 0)
 				{
-					GameObject go = objsList[number-1].gameObject;
+					GameObject go = objsList[number-1];
 					string goName = go.name.ToString();
 					number--;
 					// AllAnimDic must already hold characterName, which AddAnimManager sets up, or

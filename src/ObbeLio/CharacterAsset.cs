@@ -217,7 +217,7 @@ namespace ObbeLio
 			{
 				if(number != 0)
 				{
-					GameObject go = goLists[number-1].gameObject;
+					GameObject go = goLists[number-1];
 					number--;
 					string characterName = go.name.ToString();
 					Transform[] hips = this.CharacterManager.GetHips(characterName);
@@ -379,7 +379,7 @@ namespace ObbeLio
 			{
 				if(number != 0)
 				{
-					GameObject go = goLists[number-1].gameObject;
+					GameObject go = goLists[number-1];
 					number--;
 					string characterName = go.name.ToString();
 					List<string> strConfigList = new List<string>();

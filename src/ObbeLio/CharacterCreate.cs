@@ -117,7 +117,6 @@ namespace ObbeLio {
 				Strlength = path.Length;
 				Strindex = path.LastIndexOf ('/') + 1;
 				string CharacterName = path.Substring (Strindex, Strlength - Strindex);
-				string CharacterPath = CharacterName + "/" + CharacterName;
 
 				string JSONPath = path + "/" + CharacterName + ".txt";
 				string LoadPath = Util.GetFileText (JSONPath);
@@ -179,11 +178,6 @@ namespace ObbeLio {
 				}
 
 				if (DataStruct.ModelBasicFileValueDic.ContainsKey (modelname)) {
-					ModelBasicFileValue m_ModelBasicFileValue = null;
-					m_ModelBasicFileValue = DataStruct.ModelBasicFileValueDic [modelname];
-					string s_JsonStr = m_ModelBasicFileValue.txtFilePath.ToString ();
-
-					string m_BaseURL = Util.GetRelativeAssetPath ();
 					string m_JsonURL = string.Empty;
 					string SingleGameObjJson = string.Empty;
 

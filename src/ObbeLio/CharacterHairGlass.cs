@@ -251,7 +251,7 @@ namespace ObbeLio
                 if (number != 0) 
                 {
                     int index = number - 1;
-                    GameObject goCharacter = goLists [index].gameObject;
+                    GameObject goCharacter = goLists [index];
                     number--;
                     string characterName = goCharacter.name.ToString ();
                     string newHairName = string.Empty;
@@ -301,7 +301,7 @@ namespace ObbeLio
                 if (number != 0) 
                 {
                     int index = number - 1;
-                    GameObject goCharacter = goLists [index].gameObject;
+                    GameObject goCharacter = goLists [index];
                     number--;
                     string characterName = goCharacter.name.ToString ();
                     string newHairName = string.Empty;
@@ -497,7 +497,7 @@ namespace ObbeLio
                 if (number != 0) 
                 {
                     int index = number - 1;
-                    GameObject goCharacter = goLists [index].gameObject;
+                    GameObject goCharacter = goLists [index];
                     number--;
                     string characterName = goCharacter.name.ToString ();
                     string hairName = string.Empty;
@@ -536,7 +536,7 @@ namespace ObbeLio
                 if (number != 0) 
                 {
                     int index = number - 1;
-                    GameObject goCharacter = goLists [index].gameObject;
+                    GameObject goCharacter = goLists [index];
                     number--;
                     string characterName = goCharacter.name.ToString ();
                     string glassName = string.Empty;

@@ -234,14 +234,12 @@ namespace ObbeLio
                     {
                         continue;
                     }
-                    GameObject characterObj = null;
                     // The new struct replaces the cached one below, so the scene object already
                     // bound to this avatar is carried over. Without this copy, CharacterObj would
                     // be lost after every merge.
                     if (DataStruct.CharacterStructDic.ContainsKey(key))
                     {
-                        characterObj = DataStruct.CharacterStructDic[key].CharacterObj;
-                        cs.CharacterObj = characterObj;
+                        cs.CharacterObj = DataStruct.CharacterStructDic[key].CharacterObj;
                     }
 
 
@@ -326,8 +324,7 @@ namespace ObbeLio
             }
             // The callback receives the merged list together with its JSON text, ready to be
             // saved.
-            string json = JsonUtility.ToJson(cl);
-            action(cl, json); 
+            action(cl, JsonUtility.ToJson(cl));
         }
 
         /// <summary>
@@ -415,32 +412,26 @@ namespace ObbeLio
         /// </summary>
         public string GetSingleMatJson(string matName)
         {
-            string jsonfile = string.Empty;
             SingleMaterialsRoot root = new SingleMaterialsRoot();
             BaseClothMatItem bc = new BaseClothMatItem();
             bc.baseMatName = matName;
             bc.baseMatConfig = string.Empty;
             bc.baseMatAnim = string.Empty;
             root.materdetail = bc;
-            jsonfile = JsonUtility.ToJson(root);
-
-            return jsonfile;
+            return JsonUtility.ToJson(root);
         }
         /// <summary>
         /// 重置布料的json配置信息
         /// </summary>
         public string ResetSingleMatJson()
         {
-            string jsonfile = string.Empty;
             SingleMaterialsRoot root = new SingleMaterialsRoot();
             BaseClothMatItem bc = new BaseClothMatItem();
             bc.baseMatName = string.Empty;
             bc.baseMatConfig = string.Empty;
             bc.baseMatAnim = string.Empty;
             root.materdetail = bc;
-            jsonfile = JsonUtility.ToJson(root);
-
-            return jsonfile;
+            return JsonUtility.ToJson(root);
         }
     }
 }

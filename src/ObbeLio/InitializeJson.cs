@@ -52,7 +52,6 @@ namespace ObbeLio
         /// <returns>The json string.</returns>
         string GetJsonString()
         {
-            string json = string.Empty;
             // Head limits are kept as strings, so readers must parse them. Left and right mirror
             // each other about zero. Example: the female head is 11.975396 wide (2 × 5.987698) and
             // 14.48762 tall (69.50872 − 55.0211).
@@ -108,8 +107,7 @@ namespace ObbeLio
                 }
             };
 
-            json = JsonUtility.ToJson(root);
-            return json;
+            return JsonUtility.ToJson(root);
         }
 
     }

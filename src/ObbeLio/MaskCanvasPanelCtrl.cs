@@ -57,7 +57,7 @@ namespace ObbeLio
             // Needs goMaskChangeClothPrefab set by MaskClothPanel first; otherwise Instantiate
             // gets null. A mask still open is replaced, not left behind.
             GameObject.Destroy(goMaskChangeCloth);
-            goMaskChangeCloth = GameObject.Instantiate(goMaskChangeClothPrefab) as GameObject;
+            goMaskChangeCloth = GameObject.Instantiate(goMaskChangeClothPrefab);
             goMaskChangeCloth.name = goMaskChangeClothPrefab.name;
 
             RectTransform rtMaskChange = goMaskChangeCloth.GetComponent<RectTransform>();

@@ -118,9 +118,9 @@ namespace ObbeLio
 
                             // Offsets are stored scaled up. With a divisor of 100, a stored 250
                             // becomes 2.5.
-                            fX = (float)sr.ReadSingle() / intDivisor;
-                            fY = (float)sr.ReadSingle() / intDivisor;
-                            fZ = (float)sr.ReadSingle() / intDivisor;
+                            fX = sr.ReadSingle() / intDivisor;
+                            fY = sr.ReadSingle() / intDivisor;
+                            fZ = sr.ReadSingle() / intDivisor;
 
                             // One stored index expands to every mesh vertex listed on that index
                             // line, and all of them get the same offset. Empty pieces from
@@ -593,8 +593,7 @@ namespace ObbeLio
                 ushort[] indexValue = new ushort[workingMesh.vertexCount];
                 for (int i = 0; i < indexValue.Length; i++)
                 {
-                    ushort temp = (ushort)sr.ReadInt16();
-                    indexValue[i] = temp;
+                    indexValue[i] = (ushort)sr.ReadInt16();
                 }
                 sr.Close();
                 fr.Close();
