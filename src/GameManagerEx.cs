@@ -523,15 +523,15 @@ public class GameManagerEx : MonoBehaviour
             List<GameObject> needDeleteActors = new List<GameObject>();
             for (int i = 0; i < curAllActors.Count; i++) {
                 GameObject actor = curAllActors[i];
-                bool flag = true;
+                bool needDelete = true;
                 for (int j = 0; j < videoInfo.objectInfos.Count; j++) {
                     string name = videoInfo.objectInfos[j].name;
                     if (name == actor.name) {
-                        flag = false;
+                        needDelete = false;
                         break;
                     }
                 }
-                if (flag) {
+                if (needDelete) {
                     needDeleteActors.Add(actor);
                 }
             }
@@ -2213,15 +2213,15 @@ public class GameManagerEx : MonoBehaviour
             sendDeviceMsgManager.sendToastHint("取消编辑");
         } else if (beSure == "1") {
             for (int i = 0; i < copySimpleClipInfos.simpleClipInfoList.Count; i++) {//之前载入的片段没了需要删除掉
-                bool flag = true;
+                bool needDelete = true;
                 SimpleClipInfo tempSimpleClipInfo = copySimpleClipInfos.simpleClipInfoList[i];
                 for (int j = 0; j < simpleClipInfos.simpleClipInfoList.Count; j++) {
                     if (simpleClipInfos.simpleClipInfoList[j].clipName == tempSimpleClipInfo.clipName) {
-                        flag = false;
+                        needDelete = false;
                         break;
                     }
                 }
-                if (flag) {
+                if (needDelete) {
                     fileManager.deleteFile(tempSimpleClipInfo.filePath);
                     fileManager.deleteFile(tempSimpleClipInfo.coverPath);
 
@@ -2280,16 +2280,16 @@ public class GameManagerEx : MonoBehaviour
         sendDeviceMsgManager.showLoadingDialog();
         string[] strs = filmFolderPath.Split('/');
         filmProjectName = strs[strs.Length - 1];
-        bool FLAG = true;
+        bool resumeOk = true;
 
         string jsonStr = fileManager.readTextFromFile(getFilmSimpleInfoPath());
         if (jsonStr == null) {
             sendDeviceMsgManager.showErrorDialog("数据丢失，恢复草稿失败", true);
-            FLAG = false;
+            resumeOk = false;
         } else {
             simpleClipInfos = JsonUtility.FromJson<SimpleClipInfoList>(jsonStr);
             if (simpleClipInfos == null) {
-                FLAG = false;
+                resumeOk = false;
                 sendDeviceMsgManager.showErrorDialog("数据丢失，恢复草稿失败", true);
             } else {
                 for (int i = 0; i < simpleClipInfos.simpleClipInfoList.Count; i++) {
@@ -2300,7 +2300,7 @@ public class GameManagerEx : MonoBehaviour
                         if (ci != null) {
                             clipInfoList.Add(ci);
                         } else {
-                            FLAG = false;
+                            resumeOk = false;
                             sendDeviceMsgManager.showErrorDialog("数据丢失，恢复草稿失败", true);
                             break;
                         }
@@ -2314,7 +2314,7 @@ public class GameManagerEx : MonoBehaviour
                                     if (File.Exists(Path.Combine(FolderRootPath, ci.objectInfos[j].name))) {
                                         yield return StartCoroutine(cacheActor(ci.objectInfos[j].name));
                                     } else {
-                                        FLAG = false;
+                                        resumeOk = false;
                                         sendDeviceMsgManager.showErrorDialog("人物文件" + ci.objectInfos[j].name + "丢失，恢复草稿失败", true);
                                         break;
                                     }
@@ -2325,7 +2325,7 @@ public class GameManagerEx : MonoBehaviour
                                             yield return StartCoroutine(cacheActor(ci.objectInfos[j].name));
                                         
                                     } else {
-                                        FLAG = false;
+                                        resumeOk = false;
                                         sendDeviceMsgManager.showErrorDialog("人物文件" + ci.objectInfos[j].name + "丢失，恢复草稿失败", true);
                                         break;
                                     }
@@ -2337,7 +2337,7 @@ public class GameManagerEx : MonoBehaviour
                                         if (File.Exists(Path.Combine(FolderRootPath, actionAssetPath))) {
                                             yield return StartCoroutine(cacheAction(actionAssetPath, actionAssetName));
                                         } else {
-                                            FLAG = false;
+                                            resumeOk = false;
                                             sendDeviceMsgManager.showErrorDialog("动作文件" + actionAssetPath + "丢失，恢复草稿失败", true);
                                             break;
                                         }
@@ -2355,27 +2355,27 @@ public class GameManagerEx : MonoBehaviour
                                     if (File.Exists(Path.Combine(FolderRootPath, specialAssetPath))) {
                                         yield return StartCoroutine(cacheSpecial(specialAssetPath, specialAssetName));
                                     } else {
-                                        FLAG = false;
+                                        resumeOk = false;
                                         sendDeviceMsgManager.showErrorDialog("特效文件" + specialAssetPath + "丢失，恢复草稿失败", true);
                                         break;
                                     }
                                 }
                             }
                         } else {
-                            FLAG = false;
+                            resumeOk = false;
                             sendDeviceMsgManager.showErrorDialog("场景文件" + ci.sceneName + "丢失，恢复草稿失败", true);
                             break;
                         }
-                        if (!FLAG) {
+                        if (!resumeOk) {
                             break;
                         }
                     } else {
-                        FLAG = false;
+                        resumeOk = false;
                         sendDeviceMsgManager.showErrorDialog("数据丢失，恢复草稿失败", true);
                         break;
                     }
                 }
-                if (FLAG) {
+                if (resumeOk) {
                     getVideoInfo();
                     // The next clip takes the number after the highest one kept; the count would
                     // give a kept clip's number again once an earlier clip was deleted.
@@ -2671,12 +2671,12 @@ public class GameManagerEx : MonoBehaviour
     }
     public void clearList()
     {
-        CharacterManager ppj = AppFacade.Instance.GetManager<CharacterManager>("CharacterManager");
+        CharacterManager characterManager = AppFacade.Instance.GetManager<CharacterManager>("CharacterManager");
 
         for (int i = 0; i < DataStruct.GetJsonCharacterNameList.Count; i++)
         {
-            var characterObj = DataStruct.CharacterStructDic[DataStruct.GetJsonCharacterNameList[i].ToString()];
-            var name = characterObj.CharacterObj.name;
+            var characterStruct = DataStruct.CharacterStructDic[DataStruct.GetJsonCharacterNameList[i].ToString()];
+            var name = characterStruct.CharacterObj.name;
 
             DataStruct.AllSuitMatObjsDic.Remove(name);
             DataStruct.AllSuitDic.Remove(name);
@@ -2690,10 +2690,10 @@ public class GameManagerEx : MonoBehaviour
             DataStruct.AllAnimDic.Remove(name);
             
             
-            if (ppj != null)
+            if (characterManager != null)
             {
-                ppj.removeObjByName(name);
-                ppj.removeHips(name);
+                characterManager.removeObjByName(name);
+                characterManager.removeHips(name);
             }
             DataStruct.CharactPathDic.Remove(name);
         }
