@@ -327,10 +327,10 @@ namespace ObbeLio
                                 List<string> tempList = new List<string>();
                                 for (int i = 0; i < tempRoot.hairstyle_icon.Count; i++)
                                 {
-                                    string tempSuitIcon = tempRoot.hairstyle_icon[i].ToLower().ToString();
-                                    if (tempSuitIcon != string.Empty)
+                                    string tempHairIcon = tempRoot.hairstyle_icon[i].ToLower().ToString();
+                                    if (tempHairIcon != string.Empty)
                                     {
-                                        tempList.Add(tempSuitIcon);
+                                        tempList.Add(tempHairIcon);
                                     }
                                 }
                                 GetIconData(tempIconFilePath, tempList, delegate (List<Texture2D> t2dlist)
@@ -350,10 +350,10 @@ namespace ObbeLio
                                 List<string> tempList = new List<string>();
                                 for (int i = 0; i < tempRoot.gless_icon.Count; i++)
                                 {
-                                    string tempSuitIcon = tempRoot.gless_icon[i].ToLower().ToString();
-                                    if (tempSuitIcon != string.Empty)
+                                    string tempGlassIcon = tempRoot.gless_icon[i].ToLower().ToString();
+                                    if (tempGlassIcon != string.Empty)
                                     {
-                                        tempList.Add(tempSuitIcon);
+                                        tempList.Add(tempGlassIcon);
                                     }
                                 }
                                 GetIconData(tempIconFilePath, tempList, delegate (List<Texture2D> t2dlist)
@@ -575,9 +575,9 @@ namespace ObbeLio
             if (needLoadQueue.Count > 0)
             {
                 string tempValue = needLoadQueue.Dequeue();
-                int m_Value = tempValue.LastIndexOf("/");
-                string fileName = tempValue.Substring(0, m_Value);
-                string animName = tempValue.Substring(m_Value + 1);
+                int slashIndex = tempValue.LastIndexOf("/");
+                string fileName = tempValue.Substring(0, slashIndex);
+                string animName = tempValue.Substring(slashIndex + 1);
                 MorphSkinManager.Instance.LoadAnimationFaceInfoFile(filepath + "/" + fileName + ".txt", animName, delegate ()
                 {
                     ReginAnimFaceFileInfo(filepath, needLoadQueue, action);

@@ -6,7 +6,7 @@ namespace ObbeLio {
 	public class CharacterCreate : ControllerCommand {
 		string currJson = string.Empty;
 		string MatType = "All";
-		List<string> goLists = new List<string> ();
+		List<string> characterNames = new List<string> ();
 		bool bolGenerated = true;
 		private string m_BaseDownloadingURL = string.Empty;
 		CharacterAppearanceList curRoot = null;
@@ -119,14 +119,14 @@ namespace ObbeLio {
 				string CharacterName = path.Substring (Strindex, Strlength - Strindex);
 
 				string JSONPath = path + "/" + CharacterName + ".txt";
-				string LoadPath = Util.GetFileText (JSONPath);
-				currJson = LoadPath;
+				string AssetJson = Util.GetFileText (JSONPath);
+				currJson = AssetJson;
 				// The third element passes the source directory on to StartUpCharacter. The
 				// default branches send only two elements, so filepath stays null there.
-				AppFacade.Instance.SendEventCommand (new UEvent ("EventStartUpCharacter", new string[] { CharacterName, LoadPath ,dirPath}, null));
+				AppFacade.Instance.SendEventCommand (new UEvent ("EventStartUpCharacter", new string[] { CharacterName, AssetJson ,dirPath}, null));
 			} else {
 				/* 加载人物  */
-				if (i==0) {
+				if (defaultLoadCount==0) {
 					string male_path = "TSK-WEU-IRVSZLYJ-OCQ/TSK-WEU-IRVSZLYJ-OCQ";
 					string LoadPath = m_BaseDownloadingURL + male_path + ".txt";
 					if (Util.FileIsExistence (LoadPath)) {
@@ -143,10 +143,10 @@ namespace ObbeLio {
 						AppFacade.Instance.SendEventCommand (new UEvent ("EventStartUpCharacter", new string[] { "default_female", AssetJson }, null));
 					}
 				}
-				i++;
+				defaultLoadCount++;
 			}
 		}
-		private int i = 0;
+		private int defaultLoadCount = 0;
 		void AddCharacter (UEvent evn) {
 		}
 
@@ -178,7 +178,7 @@ namespace ObbeLio {
 				}
 
 				if (DataStruct.ModelBasicFileValueDic.ContainsKey (modelname)) {
-					string m_JsonURL = string.Empty;
+					string characterJson = string.Empty;
 					string SingleGameObjJson = string.Empty;
 
 					// An empty base material name asks for the reset JSON instead of a named
@@ -197,18 +197,18 @@ namespace ObbeLio {
 					string CharacterPath = name + "/" + CharacterName + ".txt";
 					GameManagerEx.instance.sendDeviceMsgManager.sendDeviceLog ("模型形象原始JSON" + CharacterPath);
 					if (Util.FileIsExistence (CharacterPath)) {
-						m_JsonURL = Util.GetFileText (CharacterPath);
+						characterJson = Util.GetFileText (CharacterPath);
 					}
 
 					// Both the material JSON and the character's saved JSON file are needed. If
 					// either is empty, nothing is sent.
-					if (SingleGameObjJson != string.Empty && m_JsonURL != string.Empty) {
+					if (SingleGameObjJson != string.Empty && characterJson != string.Empty) {
 						AppFacade.Instance.SendEventCommand (
 							new UEvent ("EventStartUpSingleMaterialsManager", new string[] {
 								name,
 								typeName,
 								SingleGameObjJson,
-								m_JsonURL,
+								characterJson,
 							}, null)
 						);
 
@@ -229,7 +229,7 @@ namespace ObbeLio {
 				return;
 			bolGenerated = false;
 
-			goLists = new List<string> ();
+			characterNames = new List<string> ();
 			string[] args = evn.eventParams as string[];
 			string filecontent = args [1].ToString (); 
 			string filepath=null;
@@ -300,24 +300,24 @@ namespace ObbeLio {
 					AnimManager.PlayAnimatorEvent (modelname + "_reset", obj, delegate () {
 
 						// The change applies only to this one character, and CharacterEventListEnd
-						// reuses goLists for the finish step.
-						goLists = new List<string> ();
-						goLists.Add (character);
+						// reuses characterNames for the finish step.
+						characterNames = new List<string> ();
+						characterNames.Add (character);
 						MatType = typeName;
 						switch (typeName) {
 							case "suit":
 								Util.AddQueueType ("CharacterEventList", typeof (CharacterAnim), typeof (CharacterAsset));
-								AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactStart", "suit", goLists));
+								AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactStart", "suit", characterNames));
 								break;
 							case "hair":
 								Util.AddQueueType ("CharacterEventList", typeof (CharacterAnim), typeof (CharacterHairGlass));
-								AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactStart", "hair", goLists));
+								AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactStart", "hair", characterNames));
 								break;
 							case "glass":
 								// A glass change queues only CharacterHairGlass, with no animation
 								// step.
 								Util.AddQueueType ("CharacterEventList", typeof (CharacterHairGlass));
-								AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactStart", "glass", goLists));
+								AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactStart", "glass", characterNames));
 								break;
 							default:
 								bolGenerated = true;
@@ -336,21 +336,21 @@ namespace ObbeLio {
 		void CharacterEventListEnd () {
 			// MatType was set by whichever request started the queue. It picks which finish queue
 			// to register, and it must match the types that the "EventCharactFinish" handlers
-			// report back. Partial changes finish only the characters in goLists; "all" finishes
-			// every loaded character.
+			// report back. Partial changes finish only the characters in characterNames; "all"
+			// finishes every loaded character.
 			switch (MatType) {
 				/* 初始化角色、开始角色处理事件队列 */
 				case "suit":
 					Util.AddQueueType ("CharacterFinish", typeof (CharacterAnim), typeof (CharacterAsset));
-					AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactFinish", "suit", goLists));
+					AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactFinish", "suit", characterNames));
 					break;
 				case "hair":
 					Util.AddQueueType ("CharacterFinish", typeof (CharacterAnim), typeof (CharacterHairGlass));
-					AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactFinish", "hair", goLists));
+					AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactFinish", "hair", characterNames));
 					break;
 				case "glass":
 					Util.AddQueueType ("CharacterFinish", typeof (CharacterAnim), typeof (CharacterHairGlass));
-					AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactFinish", "glass", goLists));
+					AppFacade.Instance.SendEventCommand (new UEvent ("EventCharactFinish", "glass", characterNames));
 					break;
 				case "all":
 					Util.AddQueueType ("CharacterFinish", typeof (CharacterAnim), typeof (CharacterAsset));

@@ -304,17 +304,17 @@ namespace ObbeLio
                     GameObject goCharacter = goLists [index];
                     number--;
                     string characterName = goCharacter.name.ToString ();
-                    string newHairName = string.Empty;
-                    newHairName = DataStruct.CharacterStructDic [characterName].glassBaseConfig.baseMatName.ToString ();
-                    string oldHairName = string.Empty;
+                    string newGlassName = string.Empty;
+                    newGlassName = DataStruct.CharacterStructDic [characterName].glassBaseConfig.baseMatName.ToString ();
+                    string oldGlassName = string.Empty;
                     if (DataStruct.AllGlassDic.ContainsKey (characterName)) 
                     {
-                        oldHairName = DataStruct.AllGlassDic [characterName];
+                        oldGlassName = DataStruct.AllGlassDic [characterName];
                     }
-                    if (newHairName != oldHairName) 
+                    if (newGlassName != oldGlassName) 
                     {
                         string matParentPath = DataStruct.CharacterStructDic [characterName].glassBaseConfig.baseMatConfig.ToString ();
-                        CreateAssetManager (characterName, oldHairName, newHairName, goCharacter, matParentPath, DataStruct.AllGlassDic, DataStruct.AllGlassMatObjsDic, delegate 
+                        CreateAssetManager (characterName, oldGlassName, newGlassName, goCharacter, matParentPath, DataStruct.AllGlassDic, DataStruct.AllGlassMatObjsDic, delegate 
                         {
                             InitGlassManager (goLists, number, action);
                         });

@@ -127,7 +127,7 @@ namespace ObbeLio
 		/// </summary>
 		/// <param name="uet">Uet.</param>
 		private void CharacterHeadSkin(UEvent uet){
-			string fbxModelNames=uet.eventParams.ToString();
+			string baseModelName=uet.eventParams.ToString();
 			GameObject tag = uet.target as GameObject;
 			TextureProcessing tps=new TextureProcessing();
 			Texture2D skinTexture=tps.LoadTexture(headModelPath+"/skinImg.jpg");
@@ -142,10 +142,10 @@ namespace ObbeLio
 		/// </summary>
 		/// <param name="uet">Uet.</param>
 		private void  CharacterHeadEyeL(UEvent uet){
-			string fbxModelNames=uet.eventParams.ToString();
+			string baseModelName=uet.eventParams.ToString();
 			GameObject tag = uet.target as GameObject;
 			SkinnedMeshRenderer smrEyel=Util.Get<SkinnedMeshRenderer>(tag,"eyeL");
-			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BineyeLObjOrder.txt",smrEyel,"EyeLU3dMainIdx",fbxModelNames.ToString(),true,(fv,morphedVertices)=>{
+			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BineyeLObjOrder.txt",smrEyel,"EyeLU3dMainIdx",baseModelName.ToString(),true,(fv,morphedVertices)=>{
 				float x1 = fv.x;
 				float y1 = fv.y;
 				float z1 = fv.z;
@@ -174,10 +174,10 @@ namespace ObbeLio
 		/// </summary>
 		/// <param name="uet">Uet.</param>
 		private void  CharacterHeadEyeR(UEvent uet){
-			string fbxModelNames=uet.eventParams.ToString();
+			string baseModelName=uet.eventParams.ToString();
 			GameObject tag = uet.target as GameObject;
 			SkinnedMeshRenderer smrEyer=Util.Get<SkinnedMeshRenderer>(tag,"eyeR");
-			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BineyeRObjOrder.txt",smrEyer,"EyeRU3dMainIdx",fbxModelNames.ToString(),true,(fv,morphedVertices)=>{
+			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BineyeRObjOrder.txt",smrEyer,"EyeRU3dMainIdx",baseModelName.ToString(),true,(fv,morphedVertices)=>{
 				float x1 = fv.x;
 				float y1 = fv.y;
 				float z1 = fv.z;
@@ -199,11 +199,11 @@ namespace ObbeLio
 		/// </summary>
 		/// <param name="uet">Uet.</param>
 		private void CharacterHeadTeethU(UEvent uet){
-			string fbxModelNames=uet.eventParams.ToString();
+			string baseModelName=uet.eventParams.ToString();
 			GameObject tag = uet.target as GameObject;
 			SkinnedMeshRenderer smrTeethu=Util.Get<SkinnedMeshRenderer>(tag,"teethUpper");
 			// Upper teeth move no bone; only the vertices change.
-			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BinteethUpperObjOrder.txt",smrTeethu,"TeethUpperU3dMainIdx",fbxModelNames.ToString(),false,(fv,morphedVertices)=>{
+			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BinteethUpperObjOrder.txt",smrTeethu,"TeethUpperU3dMainIdx",baseModelName.ToString(),false,(fv,morphedVertices)=>{
 				smrTeethu.sharedMesh.vertices = morphedVertices;
 			});
 		}
@@ -213,10 +213,10 @@ namespace ObbeLio
 		/// </summary>
 		/// <param name="uet">Uet.</param>
 		private void CharacterHeadTeethL(UEvent uet){
-			string fbxModelNames=uet.eventParams.ToString();
+			string baseModelName=uet.eventParams.ToString();
 			GameObject tag = uet.target as GameObject;
 			SkinnedMeshRenderer smrTeethd=Util.Get<SkinnedMeshRenderer>(tag,"teethLower");
-			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BinteethLowerObjOrder.txt",smrTeethd,"TeethLowerU3dMainIdx",fbxModelNames.ToString(),true,(fv,morphedVertices)=>{
+			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BinteethLowerObjOrder.txt",smrTeethd,"TeethLowerU3dMainIdx",baseModelName.ToString(),true,(fv,morphedVertices)=>{
 				float x1 = fv.x;
 				float y1 = fv.y;
 				float z1 = fv.z;
@@ -238,11 +238,11 @@ namespace ObbeLio
 		/// </summary>
 		/// <param name="uet">Uet.</param>
 		private void CharacterHeadTongue(UEvent uet){
-			string fbxModelNames=uet.eventParams.ToString();
+			string baseModelName=uet.eventParams.ToString();
 			GameObject tag = uet.target as GameObject;
 			SkinnedMeshRenderer smrTongue=Util.Get<SkinnedMeshRenderer>(tag,"tongue");
 			// The tongue moves no bone; only the vertices change.
-			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BintongueObjOrder.txt",smrTongue,"TongueU3dMainIdx",fbxModelNames.ToString(),false,(fv,morphedVertices)=>{
+			MorphSkinManager.Instance.LoadVertexPositions(this.headModelPath+"/BintongueObjOrder.txt",smrTongue,"TongueU3dMainIdx",baseModelName.ToString(),false,(fv,morphedVertices)=>{
 				smrTongue.sharedMesh.vertices = morphedVertices;
 			});
 		}

@@ -12,7 +12,7 @@ namespace ObbeLio
         private GameObject go;
         private Transform tf;
 
-        private ListenerBehaviour alubmCamera;
+        private ListenerBehaviour listener;
         public static string getMessage = string.Empty;
 
         public override void Execute(IMessage message)
@@ -26,7 +26,7 @@ namespace ObbeLio
             Debug.Log("ModelListPanelCtrl.Awake--->>");
 			// Registered on every Execute; only DestroyCurrObj unregisters it, so the panel should
 			// be destroyed before Execute runs again.
-			AppFacade.Instance.RegisterEventCommand("DispatchDestoryObj", handlerTakePhoto);
+			AppFacade.Instance.RegisterEventCommand("DispatchDestoryObj", handlerDestroyObj);
             var parent = PanelManager.Parent("ButtonCanvas");
             PanelManager.CreatePanel("GeneratePhoto", parent, this.OnCreate);
         }
@@ -36,11 +36,11 @@ namespace ObbeLio
             go = obj;
             tf = obj.transform;
 
-            alubmCamera = tf.GetComponent<ListenerBehaviour>();
+            listener = tf.GetComponent<ListenerBehaviour>();
             Debug.Log("OnCreate--->>" + obj.name);
-            alubmCamera.AddClick(GeneratePhotoPanel.BtnGenerate, OnClickMakeSure);
-            alubmCamera.AddClick(GeneratePhotoPanel.BtnReturn, OnClickReturn);
-            alubmCamera.AddClick(GeneratePhotoPanel.BtnClose, OnClickClose);
+            listener.AddClick(GeneratePhotoPanel.BtnGenerate, OnClickMakeSure);
+            listener.AddClick(GeneratePhotoPanel.BtnReturn, OnClickReturn);
+            listener.AddClick(GeneratePhotoPanel.BtnClose, OnClickClose);
         }
 
         private void OnClickMakeSure(GameObject go)
@@ -68,12 +68,12 @@ namespace ObbeLio
         private void OnClickClose(GameObject go)
         {
             // Broadcasts instead of destroying directly, so every listener on "DispatchDestoryObj"
-            // closes, this panel included via handlerTakePhoto.
+            // closes, this panel included via handlerDestroyObj.
             AppFacade.Instance.SendEventCommand(new UEvent("DispatchDestoryObj"));
 
         }
 
-		private void handlerTakePhoto(UEvent evn)
+		private void handlerDestroyObj(UEvent evn)
 		{
             DestroyCurrObj();
 		}
@@ -82,7 +82,7 @@ namespace ObbeLio
         {
             // Unregisters before destroying so a later "DispatchDestoryObj" does not reach a panel
             // that is gone.
-            AppFacade.Instance.RemoveEventCommand("DispatchDestoryObj", handlerTakePhoto);
+            AppFacade.Instance.RemoveEventCommand("DispatchDestoryObj", handlerDestroyObj);
             GameObject.Destroy(go);
         }
     }

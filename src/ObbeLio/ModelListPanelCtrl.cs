@@ -18,7 +18,7 @@ namespace ObbeLio
         /// </summary>
         public static bool modelCreate = true;             
         private Transform tf;
-        private ListenerBehaviour alubmCamera;
+        private ListenerBehaviour listener;
         private string m_BaseDownloadingURL = string.Empty;
         private static Texture2D AlreadyGenerated = null;                                               //已经生成的图片
         /// <summary>
@@ -58,11 +58,11 @@ namespace ObbeLio
         {
             goModelListPanel = obj;
             tf = obj.transform;
-            alubmCamera = tf.GetComponent<ListenerBehaviour>();
+            listener = tf.GetComponent<ListenerBehaviour>();
             Debug.Log("OnCreate--->>" + obj.name);
-            alubmCamera.AddClick(ModelListPanel.BtnTakePhotos, OnClickCamera);
-            alubmCamera.AddClick(ModelListPanel.BtnAlbum, OnClickAlbum);
-            alubmCamera.AddClick(ModelListPanel.BtnClose, OnClickClose);
+            listener.AddClick(ModelListPanel.BtnTakePhotos, OnClickCamera);
+            listener.AddClick(ModelListPanel.BtnAlbum, OnClickAlbum);
+            listener.AddClick(ModelListPanel.BtnClose, OnClickClose);
 
             string[] items = { "ModelListItem" };
             ResManager.LoadPrefab("ModelList", items, this.InitPanel);
@@ -132,7 +132,7 @@ namespace ObbeLio
             {
                 itemObj.GetComponent<Toggle>().isOn = true;
             }
-            alubmCamera.AddClick(itemObj, OnItemClick);
+            listener.AddClick(itemObj, OnItemClick);
             action(itemObj);
         }
 
@@ -176,7 +176,7 @@ namespace ObbeLio
                 itemObj.transform.localPosition = Vector3.zero;
                 GameObject img = Util.Child(itemObj, "CharacterImage");
                 img.GetComponent<RawImage>().texture = DataStruct.AlubmCameraImage;
-                alubmCamera.AddClick(itemObj, OnItemClick);
+                listener.AddClick(itemObj, OnItemClick);
                 GameObject goGifPrefab = (GameObject)Resources.Load("RotateWait/RotateIcon", typeof(GameObject));
                 if (goGifPrefab != null)
                 {
@@ -204,8 +204,8 @@ namespace ObbeLio
             }
             // A download entry has the form "modelFolder,gender", e.g. "abc,f" gives folder "abc"
             // and gender "f".
-            string JsonType = NetManager.GetDownLoadEvent()[0].ToString();
-            if (JsonType == string.Empty)
+            string downLoadEvent = NetManager.GetDownLoadEvent()[0].ToString();
+            if (downLoadEvent == string.Empty)
             {
                 return;
             }
@@ -213,7 +213,7 @@ namespace ObbeLio
             {
 
             });
-            string[] strarr = JsonType.Split(',');
+            string[] strarr = downLoadEvent.Split(',');
             string modelFileName = strarr[0].ToString();                            //模型文件夹名称
             string gender = strarr[1].ToString();
             string filePath = m_BaseDownloadingURL + modelFileName; 
@@ -223,7 +223,7 @@ namespace ObbeLio
             {
                 // Removed from the queue before files are written, so a later tick does not handle
                 // the same model twice.
-                NetManager.RemoveDownLoadEvent(JsonType);
+                NetManager.RemoveDownLoadEvent(downLoadEvent);
                 Util.SavePngTexturet(AlreadyGenerated, filePath + "/" + modelFileName + ".png");
                 string imageName = System.DateTime.Now.ToString("yyyyMMddHHmmssfff");
                 Util.SaveJpgTexturet(DataStruct.AlubmCameraImage, filePath + "/" + imageName + ".jpg");

@@ -89,14 +89,14 @@ namespace ObbeLio
                 // The first MorphInfo entry is the morph count, and the names follow at entries 1
                 // to count.
                 string line = strlist[0].ToString();
-                int intvalue = int.Parse(line);
+                int morphCount = int.Parse(line);
                 m_MorphSkinArray = new Dictionary<string, Array>();
                 m_MorphDict = new Dictionary<string, int>();
-                attributeProgress = new float[intvalue];
+                attributeProgress = new float[morphCount];
                 attributes = new List<string>();
 
                 float intDivisor = DataStruct.IntDivisor;
-                for (int nMorph = 0; nMorph < intvalue; nMorph++)
+                for (int nMorph = 0; nMorph < morphCount; nMorph++)
                 {
                     line = strlist[nMorph + 1].ToString();
                     if (!m_MorphSkinArray.ContainsKey(line))
@@ -110,7 +110,7 @@ namespace ObbeLio
                         attributes.Add(line);
 
                         List<MorphSkinVertex> tempvertexvalue = new List<MorphSkinVertex>(nPointsAffected);
-                        for (int pap = 0; pap < nPointsAffected; pap++)
+                        for (int nPoint = 0; nPoint < nPointsAffected; nPoint++)
                         {
                             // The index is stored as a signed 16-bit value. The cast restores the
                             // full 0 to 65535 range, so a stored -1 becomes 65535.
@@ -196,34 +196,34 @@ namespace ObbeLio
 
                 StreamReader sr = null;
                 sr = File.OpenText(faceFilePath);
-                string animname = sr.ReadLine();
+                string line = sr.ReadLine();
 
-                if (!m_AnimDic.ContainsKey(animname))
+                if (!m_AnimDic.ContainsKey(line))
                 {
-                    Debug.Log(" line=" + animname + " numAnim=" + numAnim);
-                    m_AnimDic.Remove(animname);
-                    m_AnimDic.Add(animname, numAnim);
+                    Debug.Log(" line=" + line + " numAnim=" + numAnim);
+                    m_AnimDic.Remove(line);
+                    m_AnimDic.Add(line, numAnim);
                     // Links the caller's animName to the description, which is the key
                     // SetAttributeProgress looks up.
-                    AppFacade.Instance.GetManager<AnimatorManager>("AnimatorManager").AddBasicFacelink(animName, animname);
+                    AppFacade.Instance.GetManager<AnimatorManager>("AnimatorManager").AddBasicFacelink(animName, line);
 
                     _animationsDef = new AnimationDef();
-                    _animationsDef.description = animname;
-                    animname = sr.ReadLine();
-                    _animationsDef.frames = int.Parse(animname);
-                    animname = sr.ReadLine();
-                    _animationsDef.nAttr = int.Parse(animname);
+                    _animationsDef.description = line;
+                    line = sr.ReadLine();
+                    _animationsDef.frames = int.Parse(line);
+                    line = sr.ReadLine();
+                    _animationsDef.nAttr = int.Parse(line);
                     List<AnimationAttrVal> temp = new List<AnimationAttrVal>(_animationsDef.nAttr);
                     for (int na = 0; na < _animationsDef.nAttr; na++)
                     {
-                        animname = sr.ReadLine();
+                        line = sr.ReadLine();
                         AnimationAttrVal tempval = new AnimationAttrVal();
-                        tempval.attrName = animname;
+                        tempval.attrName = line;
                         tempval.values = new float[_animationsDef.frames];
                         for (int nfrm = 0; nfrm < _animationsDef.frames; nfrm++)
                         {
-                            animname = sr.ReadLine();
-                            tempval.values[nfrm] = float.Parse(animname);
+                            line = sr.ReadLine();
+                            tempval.values[nfrm] = float.Parse(line);
                         }
                         temp.Add(tempval);
                     }
@@ -290,18 +290,18 @@ namespace ObbeLio
                     //设置为0
                     SetMorphParamsReSetZero(go);
                     //执行当前的变化
-                    int nmum = m_AnimDic[animatorFaceName];
-                    for (int tempprogess = 0; tempprogess < _animationsList[nmum].nAttr; tempprogess++)
+                    int animIndex = m_AnimDic[animatorFaceName];
+                    for (int attrIndex = 0; attrIndex < _animationsList[animIndex].nAttr; attrIndex++)
                     {
-                        if (m_MorphDict.ContainsKey(_animationsList[nmum].attrVal[tempprogess].attrName))
+                        if (m_MorphDict.ContainsKey(_animationsList[animIndex].attrVal[attrIndex].attrName))
                         {
-                            int anum = m_MorphDict[_animationsList[nmum].attrVal[tempprogess].attrName];
+                            int morphIndex = m_MorphDict[_animationsList[animIndex].attrVal[attrIndex].attrName];
                             // Clamped so that a progress of 1.0 still lands on the last frame.
                             // With 30 frames, 0.5 gives frame 15 and 1.0 gives 30, clamped to 29.
                             // A progress below 0 gives a negative index, which throws and is only
                             // logged.
-                            int frameIndex = Mathf.Min((int)(_animationsList[nmum].frames * playProgress), _animationsList[nmum].frames - 1);
-                            attributeProgress[anum] = _animationsList[nmum].attrVal[tempprogess].values[frameIndex];
+                            int frameIndex = Mathf.Min((int)(_animationsList[animIndex].frames * playProgress), _animationsList[animIndex].frames - 1);
+                            attributeProgress[morphIndex] = _animationsList[animIndex].attrVal[attrIndex].values[frameIndex];
                         }
                     }
                     SetMorphs(go);
@@ -370,8 +370,8 @@ namespace ObbeLio
                 }
                 for (ushort i = 0; i < attributes.Count; i++)
                 {
-                    string astring = attributes[i].ToString();
-                    int attr = m_MorphDict[astring];
+                    string morphName = attributes[i].ToString();
+                    int attr = m_MorphDict[morphName];
                     if (!Mathf.Approximately(attributeProgress[attr], 0f))
                     {
                         if (tempsoursemeshdic.ContainsKey(goobjname) && goobjname != string.Empty && tempsoursemeshdic[goobjname] != null)
@@ -380,9 +380,9 @@ namespace ObbeLio
                             // Mesh.vertices returns a copy, so adding offsets here leaves the
                             // stored source mesh untouched.
                             thevertices1 = tempsoursemeshdic[goobjname].vertices;
-                            if (m_MorphSkinArray.ContainsKey(astring))
+                            if (m_MorphSkinArray.ContainsKey(morphName))
                             {
-                                Array lineSkin = m_MorphSkinArray[astring];
+                                Array lineSkin = m_MorphSkinArray[morphName];
                                 // After the first active morph, the next ones add onto the array
                                 // built so far instead of starting again from the source.
                                 if (tempvertices != null)
@@ -492,17 +492,17 @@ namespace ObbeLio
                     Debug.Log("log.LoadVertexPositions filePath not Exists filePath =" + filePath);
                     return;
                 }
-                BinaryReader bw = null;
+                BinaryReader br = null;
                 FileStreamRead fr = new FileStreamRead();
-                bw = fr.FileBinaryReader(filePath);
-                ushort vertexcount = (ushort)bw.ReadInt16();
+                br = fr.FileBinaryReader(filePath);
+                ushort vertexcount = (ushort)br.ReadInt16();
                 Vector3[] thevertices = new Vector3[vertexcount];
                 for (int i = 0; i < vertexcount; i++)
                 {
                     Vector3 tempvertice;
-                    tempvertice.x = bw.ReadSingle() / DataStruct.IntDivisor;
-                    tempvertice.y = bw.ReadSingle() / DataStruct.IntDivisor;
-                    tempvertice.z = bw.ReadSingle() / DataStruct.IntDivisor;
+                    tempvertice.x = br.ReadSingle() / DataStruct.IntDivisor;
+                    tempvertice.y = br.ReadSingle() / DataStruct.IntDivisor;
+                    tempvertice.z = br.ReadSingle() / DataStruct.IntDivisor;
 
                     thevertices[i] = tempvertice;
                 }
@@ -537,18 +537,18 @@ namespace ObbeLio
                 Vector3 vectmp = Vector3.zero;
                 if (bol == true)
                 {
-                    float vecx = bw.ReadSingle();
-                    float vecy = bw.ReadSingle();
-                    float vecz = bw.ReadSingle();
+                    float vecx = br.ReadSingle();
+                    float vecy = br.ReadSingle();
+                    float vecz = br.ReadSingle();
                     vectmp = new Vector3(vecx, vecy, vecz);
                 }
                 action(vectmp, tempvertices);
-                bw.Close();
+                br.Close();
                 fr.Close();
             }
-            catch (Exception b)
+            catch (Exception ex)
             {
-                Debug.Log("log.LoadVertexPositions err =" + b.Message + " filePath =" + filePath);
+                Debug.Log("log.LoadVertexPositions err =" + ex.Message + " filePath =" + filePath);
             }
         }
 
@@ -649,7 +649,7 @@ namespace ObbeLio
         /// layout GetSkinMeshIndexValueEvent reads back. FileMode.Create overwrites any existing
         /// file.
         /// </summary>
-        private void CreateMorphFileBinary(string fileName, ushort[] indexCount, string type)
+        private void CreateMorphFileBinary(string fileName, ushort[] indexValue, string type)
         {
             try
             {
@@ -658,9 +658,9 @@ namespace ObbeLio
 
                 FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write);
                 BinaryWriter sw = new BinaryWriter(fs);
-                for (ushort i = 0; i < indexCount.Length; i++)
+                for (ushort i = 0; i < indexValue.Length; i++)
                 {
-                    sw.Write(indexCount[i]);
+                    sw.Write(indexValue[i]);
                 }
                 sw.Close();
                 fs.Close();
