@@ -645,7 +645,7 @@ public class GameManagerEx : MonoBehaviour
     /// 
     /// </summary>
     public void resetCameraAdjust() {
-        sendDeviceMsgManager.showCameraAdajust(sceneType == SceneType_.SceneType3D ? true : false);
+        sendDeviceMsgManager.showCameraAdajust(sceneType == SceneType_.SceneType3D);
     }
     public void getClipList() {
         sendDeviceMsgManager.sendClipList();
@@ -1058,7 +1058,7 @@ public class GameManagerEx : MonoBehaviour
                             if (crontroller.animationClips[k].name == animationPool[i].name) {
                                 isUseful = true;
                                 break;
-                            };
+                            }
                         }
                     }
                     
@@ -1126,7 +1126,7 @@ public class GameManagerEx : MonoBehaviour
         if (selectActor == null) {
             return;
         }
-        bool isfollowCamera = cameraType == CameraType_.CameraTypeFollow ? true : false;
+        bool isfollowCamera = cameraType == CameraType_.CameraTypeFollow;
         bool isSetMovePath = false;
         VectorLine flyLine = findLineRenderByName(selectActor.name);
         if (flyLine != null) {//飞行线
@@ -1251,14 +1251,14 @@ public class GameManagerEx : MonoBehaviour
             selectActor.GetComponent<Collider>().enabled = true;
         }
         setControlType(ControlType_.ControlTypeNomalMode);
-        sendDeviceMsgManager.showCameraAdajust(sceneType == SceneType_.SceneType3D ? true : false);
+        sendDeviceMsgManager.showCameraAdajust(sceneType == SceneType_.SceneType3D);
     }
     public void ratateEnd(string isOk) {
         setControlType(ControlType_.ControlTypeNomalMode);
         if (isOk == "cancel" && selectActor != null) {
             selectActor.transform.rotation = modelBeginRotateRot;
         }
-        sendDeviceMsgManager.showCameraAdajust(sceneType == SceneType_.SceneType3D ? true : false);
+        sendDeviceMsgManager.showCameraAdajust(sceneType == SceneType_.SceneType3D);
     }
     
     public void cameraMove(string moveDir) {
@@ -1412,7 +1412,7 @@ public class GameManagerEx : MonoBehaviour
                         if (vectorLine.points3 != null && vectorLine.points3.Count == 2) {
                             if (!vectorLine.points3[0].Equals(vectorLine.points3[1])) {
                                 actor.tag = "play";
-                                animator.applyRootMotion = sceneType == SceneType_.SceneType3D ? true : false;
+                                animator.applyRootMotion = sceneType == SceneType_.SceneType3D;
                             } else {
                                 actor.tag = "not_play";
                                 playDefaultAction(defaultActionName, actor, 0, null, 0);
@@ -1822,10 +1822,10 @@ public class GameManagerEx : MonoBehaviour
                             Transform groundTrans = parentObj.transform.FindChild("ground");
                             Transform borPosTrans = parentObj.transform.FindChild("Bornpos");
                             if (sceneTrans != null && cameraTrans != null && groundTrans != null && borPosTrans != null) {
-                                GameObject sceneObj = sceneTrans == null ? null : sceneTrans.gameObject;
-                                GameObject cameraObj = sceneTrans == null ? null : cameraTrans.gameObject;
-                                GameObject groundObj = sceneTrans == null ? null : groundTrans.gameObject;
-                                GameObject borPosObj = sceneTrans == null ? null : borPosTrans.gameObject;
+                                GameObject sceneObj = sceneTrans.gameObject;
+                                GameObject cameraObj = cameraTrans.gameObject;
+                                GameObject groundObj = groundTrans.gameObject;
+                                GameObject borPosObj = borPosTrans.gameObject;
                                 borPosObj.SetActive(false);
                                 sObj = new SceneObjects(path, cameraObj, borPosObj, groundObj, sceneObj, sceneType);
                                 scenePool.Add(sObj);
@@ -2172,7 +2172,7 @@ public class GameManagerEx : MonoBehaviour
     public VectorLine findLineRenderByName(string name) {
         for (int i = 0; i < allVectorLines.Count; i++) {
             if (allVectorLines[i].name == name) {
-                return (allVectorLines[i]);
+                return allVectorLines[i];
             }
         }
         return null;

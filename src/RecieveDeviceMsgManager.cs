@@ -53,7 +53,7 @@ public class RecieveDeviceMsgManager : MonoBehaviour
 		string actionPath = arrParam[0];
 		string actionName = arrParam[1];
 		// 是否是移动动作
-		bool isMoveAction = arrParam[2] == "1" ? true : false;
+		bool isMoveAction = arrParam[2] == "1";
 		// 表情名字
 		string faceActionName = arrParam [3];
 		StartCoroutine(GameManagerEx.instance.chooseAction(actionPath, actionName, GameManagerEx.instance.selectActor, faceActionName, 0, 0, true, isMoveAction));

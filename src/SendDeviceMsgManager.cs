@@ -28,7 +28,7 @@ public class SendDeviceMsgManager : MonoBehaviour
         get
         {
             return GameManagerEx.instance != null &&
-            GameManagerEx.instance.curPageType == PageType_.PageTypeMakeVideo ? true : false;
+            GameManagerEx.instance.curPageType == PageType_.PageTypeMakeVideo;
         }
     }
 
@@ -37,7 +37,7 @@ public class SendDeviceMsgManager : MonoBehaviour
         get
         {
             return GameManagerEx.instance != null &&
-            GameManagerEx.instance.curPageType == PageType_.PageTypeEditVideo ? true : false;
+            GameManagerEx.instance.curPageType == PageType_.PageTypeEditVideo;
         }
     }
 
@@ -46,7 +46,7 @@ public class SendDeviceMsgManager : MonoBehaviour
         get
         {
             return GameManagerEx.instance != null &&
-            GameManagerEx.instance.curPageType == PageType_.PageTypeChangeEquip ? true : false;
+            GameManagerEx.instance.curPageType == PageType_.PageTypeChangeEquip;
         }
     }
 
@@ -364,7 +364,7 @@ public class SendDeviceMsgManager : MonoBehaviour
         if (isPageOfMakeVideo)
         {
             // Only SceneType3D counts as 3D; every other scene type sends false.
-            bool is3D = GameManagerEx.instance.sceneType == SceneType_.SceneType3D ? true : false;
+            bool is3D = GameManagerEx.instance.sceneType == SceneType_.SceneType3D;
 
             if (jo != null)
             {

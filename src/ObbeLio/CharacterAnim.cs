@@ -176,7 +176,7 @@ namespace ObbeLio
 					// throws and the callback never runs.
 					string strBaseModelName = DataStruct.CharacterStructDic[characterName].baseModeoInfo.baseModelName;
 					RuntimeAnimatorController rc = null;
-					if(strBaseModelName != string.Empty && strBaseModelName != string.Empty)
+					if(strBaseModelName != string.Empty)
 					{
 						// Any baseModelName other than "female" gets the male controller. An empty
 						// name leaves the Animator unchanged. The character needs an Animator

@@ -259,7 +259,6 @@ namespace ObbeLio
 			{
 				oldAllSuitMatObjsDic = AllAssetMatDic[characterName];
 			}
-			matList  = new List<string>();
 			// A suit built earlier is only re-shown from its cached object names, with nothing
 			// loaded again.
 			if(oldAllSuitMatObjsDic.ContainsKey(suitName))
@@ -409,7 +408,7 @@ namespace ObbeLio
 									// For example, "101" shows parts 0 and 2 and hides part 1. The
 									// string must be at least as long as bodyObjList, or indexing
 									// throws.
-									bol = strConfig[i].ToString() == "0" ? false : true;
+									bol = strConfig[i] != '0';
 									bodyObjList[i].SetActive(bol);
 								}
 							}

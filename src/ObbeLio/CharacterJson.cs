@@ -248,7 +248,7 @@ namespace ObbeLio
                     // The animation changes only for a suit that carries a non-empty baseMatAnim.
                     // Hair, glasses and animless suits keep the avatar's current pose. It is set
                     // on both copies, so the cache and the saved JSON agree.
-                    if (type == ("suit") && bmatAnim != string.Empty)
+                    if (type == "suit" && bmatAnim != string.Empty)
                     {
                         bms.characterAnimName = bmatAnim.ToString();
                         bm.characterAnimName = bmatAnim.ToString();
@@ -265,7 +265,7 @@ namespace ObbeLio
                     // For "suit", the chosen material overwrites the old one even when it is
                     // empty. Merging the output of ResetSingleMatJson clears the suit name and
                     // config.
-                    if (type == ("suit"))
+                    if (type == "suit")
                     {
                         bcm.baseMatName = bmatName.ToString();
                         bcm.baseMatConfig = batConfig.ToString();
@@ -279,7 +279,7 @@ namespace ObbeLio
                     // The cache entry and the parsed list share one hair object. The edits below
                     // therefore reach both the cache and the JSON returned to the caller.
                     cs.hairBaseConfig = ca.hairdetail;
-                    if (type == ("hair"))
+                    if (type == "hair")
                     {
                         cs.hairBaseConfig.baseMatName = bmatName.ToString();
                         // A named material that brings no hang path keeps the one the
@@ -293,7 +293,7 @@ namespace ObbeLio
                         ca.hairdetail = cs.hairBaseConfig;
                     }
                     cs.glassBaseConfig = ca.glassdetail;
-                    if (type == ("glass"))
+                    if (type == "glass")
                     {
                         cs.glassBaseConfig.baseMatName = bmatName.ToString();
                         // A named material that brings no hang path keeps the one the

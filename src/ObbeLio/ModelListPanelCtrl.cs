@@ -79,7 +79,7 @@ namespace ObbeLio
             if (Util.BolListValue<ModelImageList>(modelT2d))
             {
                 int count = modelT2d.Count;
-                Transform tfParent = ModelListPanel.gridParent; ;
+                Transform tfParent = ModelListPanel.gridParent;
                 for (int i = 0; i < count; i++)
                 {
                     if (modelListItemObj != null)

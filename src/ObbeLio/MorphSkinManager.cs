@@ -322,7 +322,7 @@ namespace ObbeLio
                 {
                     for (int nsmp = 0; nsmp < attributeProgress.Length; nsmp++)
                     {
-                        attributeProgress[nsmp] = float.Parse("0");
+                        attributeProgress[nsmp] = 0f;
                     }
                     SetMorphs(go);
                 }

@@ -42,7 +42,7 @@ namespace ObbeLio
                 }
                 else
                 {
-                    Util.Log(("log.LoadTexture " + path) + " is not null");
+                    Util.Log("log.LoadTexture " + path + " is not null");
                 }
                
             }
